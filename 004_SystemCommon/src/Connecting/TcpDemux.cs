@@ -1,0 +1,180 @@
+using System.Common.Core;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Collections.Generic;
+
+
+namespace System.Common.Connecting
+{
+    public class TcpDeMux : Parent, IDisposable
+    {
+        private readonly Queue<byte> _receiveBuffer = new Queue<byte>();
+        private readonly Dictionary<string, IChannelRead> _txChannels = new Dictionary<string, IChannelRead>();
+        private readonly Dictionary<string, IChannelRead> _rxChannels = new Dictionary<string, IChannelRead>();
+        private readonly Dictionary<string, Job<ISignal>> _rxChannelUpdaters = new Dictionary<string, Job<ISignal>>();
+        private readonly TcpDirect _tcpDirect;
+        private readonly ChannelReadWriteT<String> _statusChannel = new ChannelReadWriteT<string>();
+        private readonly IChannelReadWriteT<byte> _heartbeatSend;
+        private readonly IChannelReadT<byte> _heartbeatReceive;
+        private readonly Stopwatch _heartbeatMeasure = new Stopwatch();
+
+        public TcpDeMux(Boolean server, String address, Int32 port)
+        {
+            _tcpDirect = new TcpDirect(server, address, port);
+            _tcpDirect.ChannelRx.SignalSet += ChannelRx_SignalSet;
+            _tcpDirect.Status.SignalSet += (sender, e) =>
+            {
+                if (_tcpDirect != null)
+                {
+                    _statusChannel.SourceT = _tcpDirect.Status.SignalT;
+                }
+            };
+            Add("TcpDirect", _tcpDirect);
+            Add("Status", Status);
+            AddTxChannel(server ? "HeartBeatSend" : "HeartBeatReceive", out _heartbeatSend);
+            AddRxChannel(server ? "HeartBeatReceive" : "HeartBeatSend", out _heartbeatReceive);
+        }
+
+        public IChannelReadT<String> Status { get { return _statusChannel; } }
+
+        public Boolean IsConnected { get { return _tcpDirect.IsConnected; } }
+
+        public void AddTxChannel<T>(String name, out IChannelReadWriteT<T> channel)
+        {
+            if (String.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
+            if (_txChannels.ContainsKey(name)) throw new ArgumentException("name");
+            if (!Attribute.IsDefined(typeof(T), typeof(SerializableAttribute))) throw new System.Runtime.Serialization.SerializationException("type is not Serializable");
+            var channelSource = new ChannelReadWriteT<T>();
+            channel = channelSource;
+            Add(name, channel);
+            _txChannels[name] = channel;
+            channel.SignalSet += (sender, e) =>
+            {
+                try
+                {
+                    var memoryStream = new MemoryStream();
+                    var binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Serialize(memoryStream, name);
+                    binaryFormatter.Serialize(memoryStream, channelSource.SignalError ?? String.Empty);
+                    binaryFormatter.Serialize(memoryStream, channelSource.SignalValueT);
+                    _tcpDirect.ChannelTx.SourceValueT = memoryStream.ToArray();
+                }
+                catch (Exception ex)
+                {
+                    channelSource.SourceError = ex.ToString();
+                }
+            };
+        }
+
+        public void AddRxChannel<T>(String name, out IChannelReadT<T> channel)
+        {
+            if (String.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
+            if (_rxChannels.ContainsKey(name)) throw new ArgumentException("name");
+            if (!Attribute.IsDefined(typeof(T), typeof(SerializableAttribute))) throw new System.Runtime.Serialization.SerializationException("type is not Serializable");
+            var channelSource = new ChannelReadWriteT<T>();
+            channel = channelSource;
+            Add(name, channel);
+            _rxChannels[name] = channelSource;
+            _rxChannelUpdaters[name] = new Job<ISignal>(signal =>
+            {
+                if (signal == null) throw new ArgumentNullException("signal");
+                if (signal.Value is T)
+                {
+                    channelSource.SourceT = new SignalT<T>((T)signal.Value, signal.Error);
+                }
+                else
+                {
+                    channelSource.SourceT = new SignalT<T>(default(T), string.Format("type not matched: {0} != {1}", signal.Value.GetType(), typeof(T)));
+                }
+            });
+        }
+        public override void Process()
+        {
+            base.Process();
+            if (!_heartbeatMeasure.IsRunning)
+            {
+                _heartbeatMeasure.Start();
+            }
+            if (_heartbeatMeasure.Elapsed > TimeSpan.FromMilliseconds(500))
+            {
+                if (_heartbeatSend != null)
+                {
+                    _heartbeatSend.SourceValueT = 255;
+                }
+                _heartbeatMeasure.Reset();
+                _heartbeatMeasure.Start();
+            }
+        }
+
+        public void Dispose()
+        {
+            _tcpDirect.Dispose();
+        }
+
+        private void ChannelRx_SignalSet(object sender, EventArgs e)
+        {
+            foreach (byte b in _tcpDirect.ChannelRx.SignalValueT)
+            {
+                _receiveBuffer.Enqueue(b);
+            }
+            var testFailed = true;
+            while (testFailed)
+            {
+                var receiveBuffer = _receiveBuffer.ToArray();
+                if (receiveBuffer != null)
+                {
+                    var consumed = 0L;
+                    var memoryStream = new MemoryStream(receiveBuffer);
+                    try
+                    {
+                        var binaryFormatter = new BinaryFormatter();
+                        try
+                        {
+                            var channel = (binaryFormatter.Deserialize(memoryStream)) as String;
+                            var error = (binaryFormatter.Deserialize(memoryStream)) as String;
+                            var valueObject = binaryFormatter.Deserialize(memoryStream);
+
+                            consumed = memoryStream.Position;
+                            if (_rxChannelUpdaters.ContainsKey(channel))
+                            {
+                                _rxChannelUpdaters[channel]((new SignalT<Object>(valueObject, error)));
+                            }
+                            else
+                            {
+                                _statusChannel.SourceT = new SignalT<String>("Warning", String.Format("channel not matched: \"{0}\"", channel));
+                            }
+                        }
+                        catch (SerializationException)
+                        {
+                            //ignore exception for not enough data yet
+                        }
+                        catch (Exception ex)
+                        {
+                            if (_statusChannel.SignalValueT != "ERROR")
+                            {
+                                _statusChannel.SourceT = new SignalT<String>("ERROR", ex.ToString());
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        memoryStream.Dispose();
+                    }
+                    if (consumed > 0)
+                    {
+                        while (consumed-- > 0)
+                        {
+                            _receiveBuffer.Dequeue();
+                        }
+                    }
+                    else
+                    {
+                        testFailed = false;
+                    }
+                }
+            }
+        }
+    }
+}
