@@ -104,6 +104,6 @@ namespace System.Common.Core
     public enum MachineState
     {
         Lazy,
-        Busy
+        Busy, Waiting = Lazy, Running = Busy
     }
 }

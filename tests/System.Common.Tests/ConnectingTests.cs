@@ -1,0 +1,57 @@
+namespace System.Common.Tests
+{
+    using System.Collections.Generic;
+    using System.Common.Connecting;
+    using System.Common.Core;
+    using System.Diagnostics;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Threading;
+    using Xunit;
+
+    public class ConnectingTests
+    {
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void TcpDeMuxCarriesTypedValueAndErrorOverLoopback()
+        {
+            var port = FreePort();
+            using (var server = new TcpDeMux(true, "127.0.0.1", port))
+            using (var client = new TcpDeMux(false, "127.0.0.1", port))
+            {
+                var statuses = new List<string>();
+                server.Status.SignalChanged += (s, e) => statuses.Add(server.Status.SignalValueT);
+                IChannelReadWriteT<string> tx;
+                IChannelReadT<string> rx;
+                server.AddTxChannel("Text", out tx);
+                client.AddRxChannel("Text", out rx);
+
+                var watch = Stopwatch.StartNew();
+                var sent = false;
+                while (rx.SignalValueT != "hello" && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    server.Process();
+                    client.Process();
+                    if (!sent && statuses.Contains(TcpDirect.OK))
+                    {
+                        tx.SourceT = new SignalT<string>("hello", "remote error");
+                        sent = true;
+                    }
+                    Thread.Sleep(10);
+                }
+                Assert.Equal("hello", rx.SignalValueT);
+                Assert.Equal("remote error", rx.SignalError);
+                Assert.Equal(new[] { TcpDirect.ERROR, TcpDirect.OK }, statuses.GetRange(0, 2));
+                Assert.Throws<Runtime.Serialization.SerializationException>(() => server.AddTxChannel("Bad", out IChannelReadWriteT<Thread> bad));
+            }
+        }
+    }
+}
