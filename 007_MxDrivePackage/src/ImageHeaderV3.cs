@@ -367,9 +367,9 @@ namespace MxDrivePackage
             /// </summary>
             private UInt16 usMonth;
             /// <summary>
-            /// 32 bit year store
+            /// 16 bit year store
             /// </summary>
-            private UInt32 usYear;
+            private UInt16 usYear;
             /// <summary>
             /// 16 bit hour store
             /// </summary>

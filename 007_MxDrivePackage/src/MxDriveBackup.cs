@@ -81,7 +81,7 @@ namespace MxDrivePackage
                             // With 4096-byte clusters of 8 sectors that adds 128 * 4096 / 8 =
                             // 65536 bytes. The last argument asks for a new partition table only
                             // when the disk had none.
-                            disk.CreateNewVolume(CreateOnDevice, header.FileSystem, header.FinalVolumeSize + 128 *header.ClusterSize / header.SectorsPerCluster,
+                            disk.CreateNewVolume(CreateOnDevice, header.FileSystem, (long)(header.FinalVolumeSize + 128 *header.ClusterSize / header.SectorsPerCluster),
                                 CreateOnDevice.PartitionType == PartitionType.DiskUninitialized );
                             disk.Commit();
                         }
@@ -126,7 +126,7 @@ namespace MxDrivePackage
                         ReadImageHeader(currentImage, out header, out volumebitmap, true);
 
                         //check volume size
-                        if (header.FinalVolumeSize > target.Length)
+                        if (header.FinalVolumeSize > (ulong)target.Length)
                             throw new DrivePackageException(DrivePackageStatus.VolumeTooSmallError);
 
                         //check final volume size
@@ -182,7 +182,7 @@ namespace MxDrivePackage
                             //calculate key locations before decompress
                             readfile.Seek((long)headerend, SeekOrigin.Begin);
 
-                            using (ZipStream readzip = new ZipStream(readfile, ZLibMode.Decompression))
+                            using (ZipStream readzip = new ZipStream(readfile, ZLibMode.Decompress))
                             {
                                 // The uncompressed heading sectors go to the start of the volume
                                 // before any decompressed cluster data. The bitmap-driven copy
@@ -346,7 +346,7 @@ namespace MxDrivePackage
                     //calculate key locations before decompress
                     readfile.Seek((long)headerend, SeekOrigin.Begin);
 
-                    using (ZipStream readzip = new ZipStream(readfile, ZLibMode.Decompression))
+                    using (ZipStream readzip = new ZipStream(readfile, ZLibMode.Decompress))
                     {
                         MxVolumeBitmapHandler Fat = new MxVolumeBitmapHandler(volumebitmap, (int)header.ClusterSize);
                         //write destination
@@ -610,9 +610,10 @@ namespace MxDrivePackage
                         Partition volume = new Partition(hdd, type);
                         if (nativepartition.PartitionNumber > 0)
                         {
-                            var lnk = partition.LinkName + nativepartition.PartitionNumber.ToString();
+                            var lnk = partition.LinkName + (char.IsDigit(partition.LinkName[partition.LinkName.Length - 1]) ? "p" : "") + nativepartition.PartitionNumber.ToString();
                             // A partition device node is expected at disk path + number, e.g.
-                            // /dev/sdb + 2. If that node does not exist yet, the disk path is used
+                            // /dev/sdb + 2, with a "p" between when the disk path ends in a digit,
+                            // e.g. /dev/loop0p2. If that node does not exist yet, the disk path is used
                             // instead, which RefreshPartitionTable treats as "busy".
                             if (!File.Exists(lnk))
                                 lnk = partition.LinkName;
