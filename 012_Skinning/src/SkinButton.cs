@@ -46,7 +46,7 @@ namespace Skinning
 
             // Set through base because the overridden setters below ignore every assignment, so
             // the skin font and colour chosen here stay for the button's lifetime.
-            base.Font = SkinLoader.Instance.MagixFont;
+            base.Font = SkinLoader.Instance.BelrinorFont;
             base.ForeColor = SkinLoader.Instance.ForegroundColor;
         }
 

@@ -50,7 +50,7 @@ namespace Skinning
             catch
             {
             }
-            base.Font = SkinLoader.Instance.MagixFont;
+            base.Font = SkinLoader.Instance.BelrinorFont;
             base.ForeColor = SkinLoader.Instance.ForegroundColor;
             
         }

@@ -22,7 +22,7 @@ namespace Skinning
             // Multiline lets the height be set freely instead of following the font.
             Multiline = true;
           
-            base.Font = SkinLoader.Instance.MagixFont;
+            base.Font = SkinLoader.Instance.BelrinorFont;
             base.ForeColor = SkinLoader.Instance.ForegroundColor;
             
         }

@@ -54,7 +54,7 @@ namespace Skinning
             }
 
             // Set through base because the Font override's setter discards values.
-            base.Font = new Font(SkinLoader.Instance.MagixFont, FontStyle.Bold);
+            base.Font = new Font(SkinLoader.Instance.BelrinorFont, FontStyle.Bold);
             base.ForeColor = Color.WhiteSmoke;
             
         }
