@@ -174,8 +174,10 @@ namespace ExtendedControls
 				                         		// The dialog result is copied before the second
 				                         		// Close, so ShowDialog on the frame returns what the
 				                         		// client set.
-				                         		DialogResult = clientForm.DialogResult;
+				                         		// The flag is set first: Mono closes a modal
+				                         		// form as soon as its DialogResult is set.
 				                         		clientClosed = true;
+				                         		DialogResult = clientForm.DialogResult;
 				                         		Close();
 				                         	};
 			}

@@ -61,7 +61,7 @@ namespace ExtendedControls
 
     ~SkinImage()
     {
-      if (_pfc == null)
+      if (_pfc != null)
       {
         _pfc.Dispose();
         _pfc = null;
@@ -112,6 +112,16 @@ namespace ExtendedControls
         {
           // GraphicsUnit.Pixel keeps the text height fixed regardless of screen DPI.
           f = new Font(ff, fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+          // libgdiplus (Mono) gives no metrics for a family loaded from memory, and every control
+          // measures its font, so such a font is not used either.
+          try
+          {
+            ff.GetLineSpacing(FontStyle.Regular);
+          }
+          catch (ArgumentException)
+          {
+            f = null;
+          }
         }
       }
 
