@@ -79,7 +79,9 @@ namespace MxDefragModule
     /// <returns>an enumerable with only one item when there are no problems</returns>
     public System.Collections.Generic.IEnumerable<DefragPluginResult> AnalyzeSystemDrive()
     {
-      string systemDrive = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+      // SystemDirectory is empty under Mono on Linux; with the separator appended the root is "/"
+      // there, and still e.g. "C:\" on Windows.
+      string systemDrive = System.IO.Path.GetPathRoot(Environment.SystemDirectory + System.IO.Path.DirectorySeparatorChar);
       System.Collections.Generic.IEnumerable<DefragPluginResult> result;
 
       // A solid-state system drive is never handed to the engine and always reports NoProblem with
@@ -100,7 +102,7 @@ namespace MxDefragModule
 
     public void DefragSystemDrive()
     {
-      string systemDrive = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+      string systemDrive = System.IO.Path.GetPathRoot(Environment.SystemDirectory + System.IO.Path.DirectorySeparatorChar);
       Defragment(systemDrive, false);
     }
 
@@ -118,7 +120,7 @@ namespace MxDefragModule
         defragmentOrderfile = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Defragment.MyD");
 
       // An empty string or one starting with NUL runs nothing, but the context is still disposed.
-      if (!string.IsNullOrEmpty(driveToDefrag) && !driveToDefrag.StartsWith("\0"))
+      if (!string.IsNullOrEmpty(driveToDefrag) && !driveToDefrag.StartsWith("\0", StringComparison.Ordinal))
       {//only defrag hard disks
         // Several drives are joined with '|', e.g. "C:\|D:\".
         string[] drivesToDefrag = driveToDefrag.Split('|');
@@ -457,7 +459,7 @@ namespace MxDefragModule
             }
 
             //subtract the sizes of pagefile and hiberfil from systemDrive to keep the results otherwise static
-            if (success && info.RootDirectory.ToString() == System.IO.Path.GetPathRoot(Environment.SystemDirectory))
+            if (success && info.RootDirectory.ToString() == System.IO.Path.GetPathRoot(Environment.SystemDirectory + System.IO.Path.DirectorySeparatorChar))
             {
               string systemDrive = info.RootDirectory.ToString();
 

@@ -25,27 +25,27 @@ namespace MxDefragModule
         Job _doStop;
         Function<IEnumerable<Result>> _analyse;
 
-        public override string Authenticate(string identify)
+        public string Authenticate(string identify)
         {
             return null;
         }
 
-        public override string Description
+        public string Description
         {
             get { return MxDefragModuleLanguage.PlugInDescription; }
         }
 
-        public override string Name
+        public string Name
         {
             get { return MxDefragModuleLanguage.ModuleTitle; }
         }
 
-        public override Boolean SharedExecution
+        public Boolean SharedExecution
         {
             get { return false; }
         }
 
-        public override Settings Settings
+        public Settings Settings
         {
             get { _initial.WaitOne(); return _settings; }
         }
@@ -54,20 +54,20 @@ namespace MxDefragModule
         /// Only queues the defrag and returns at once with a 0.0 progress warning; later progress
         /// comes from ExecuteTest.
         /// </summary>
-        public override Result ExecuteResolve(Result result)
+        public Result ExecuteResolve(Result result)
         {
             _initial.WaitOne();
             _doDefrag.Invoke(result);
             return new Result(result.Id, String.Format(MxDefragModuleLanguage.DefragProgress, Convert.ToDouble(0).ToString("F1"), MxFragmentation.SettingsIdToRoot(result.Id)), Levels.Warning);
         }
 
-        public override IEnumerable<Result> ExecuteTest()
+        public IEnumerable<Result> ExecuteTest()
         {
             _initial.WaitOne();
             return _analyse.Invoke();
         }
 
-        public override Interval Interval
+        public Interval Interval
         {
             // Read under the lock because the worker swaps _actualInterval while a defrag runs.
             get { lock (_criticalSectionForInterval) return _actualInterval; }

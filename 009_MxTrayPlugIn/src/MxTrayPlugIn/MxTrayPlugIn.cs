@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace MxTrayPlugIn
 {
     // Error levels of the PlugIn
-	public enum Levels { DebugOnly = 0, Information = 1, Warning = 2, Error = 3 };
+	public enum Levels { DebugOnly = 0, Information = 1, Warning = 2, Error = 3, NoProblem = 4, Critical = 5 };
 	// Mode of the MxTray Tooltip
 	public enum ShowModes { Normal = 0, Turbo = 1, Hint = 2 };
 
