@@ -194,6 +194,16 @@ namespace ExtendedControls
 			                             			Visible = true;
 			                             		}
 			                             	};
+			// Mono raises no VisibleChanged for a client shown inside the hidden frame, only the
+			// body's Layout for "Visible".
+			_body.Layout += (e, g) =>
+			                {
+			                	if (g.AffectedProperty == "Visible" && !Visible && !IsDisposed && !Disposing)
+			                	{
+			                		Visible = true;
+			                		Visible = clientForm.Visible;
+			                	}
+			                };
 			// Showing the frame also shows a hidden client.
 			VisibleChanged += (e, g) =>
 			                  	{
