@@ -578,6 +578,17 @@ namespace MxPagefileManager
             _noPagefileRadioButton.Enabled = true;
             _systemDefinedSizeRadioButton.Enabled = true;
 
+            // The sizes are read first: checking a radio button or setting an up-down writes the
+            // up-downs' values into the selected drive's PagefileInfo.
+            uint initialSize = info.InitialSize, maximumSize = info.MaximumSize;
+            // Maximum is set before Value because NumericUpDown rejects a Value above its
+            // Maximum, and for every case, as the user may switch to a user-defined size. FreeSpace
+            // is in bytes and is turned into megabytes, so 10737418240 bytes gives 10240. Taking the
+            // larger of that and the stored size keeps an existing size in range even when it
+            // exceeds the free space.
+            _minSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)initialSize);
+            _maxSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)maximumSize);
+
             switch (info.GetManualSelectionCase())
             {
                 case PagefileInfo.ManualSelectionCase.NoPagefile:
@@ -588,16 +599,10 @@ namespace MxPagefileManager
                     break;
                 case PagefileInfo.ManualSelectionCase.UserDefinedValue:
                     _userDefinedSizeRadioButton.Checked = true;
-                    // Maximum is set before Value because NumericUpDown rejects a Value above its
-                    // Maximum. FreeSpace is in bytes and is turned into megabytes, so 10737418240
-                    // bytes gives 10240. Taking the larger of that and the stored size keeps an
-                    // existing size in range even when it exceeds the free space.
-                    _minSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)info.InitialSize);
-                    _maxSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)info.MaximumSize);
                     // Setting Value raises the ValueChanged handlers, which write both up-down
                     // values back into the selected drive's PagefileInfo.
-                    _minSizeUpDown.Value = (decimal)info.InitialSize;
-                    _maxSizeUpDown.Value = (decimal)info.MaximumSize;
+                    _minSizeUpDown.Value = (decimal)initialSize;
+                    _maxSizeUpDown.Value = (decimal)maximumSize;
                     break;
             }
 
