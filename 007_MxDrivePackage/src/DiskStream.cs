@@ -363,9 +363,9 @@ namespace MxDrivePackage
             ReadHandler asyncRead = null;
             WriteHandler asyncWrite = null;
             Int64 position = 0;
-            // The loop keeps going until input is done and the queue is drained, so no read chunk
-            // is dropped.
-            while (readCompleted == false || buffer.Count > 0)
+            // The loop keeps going until input is done, the queue is drained and the last write has
+            // ended, so no read chunk is dropped.
+            while (readCompleted == false || buffer.Count > 0 || writeResult != null)
             {
                 var handles = new List<System.Threading.WaitHandle>();
                 if (readResult != null)

@@ -93,7 +93,7 @@ namespace MxDrivePackage
                                 break;
                             if(d.DevicePath == CreateOnDevice.Harddisk.DevicePath)
                             {
-                                foreach (var p in d.Partitions)
+                                foreach (var p in d.OnlyPartitions)
                                 {
                                     // The new partition is taken to be the first Primary or
                                     // Logical entry on the refreshed disk that was not in the old
@@ -463,6 +463,8 @@ namespace MxDrivePackage
 
                             }
                         }
+                        if (retry)
+                            throw new DriveNotFoundException(targetVolume.Harddisk.DevicePath);
                     }
                     catch (Exception ex)
                     {

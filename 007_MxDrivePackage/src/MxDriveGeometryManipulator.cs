@@ -165,9 +165,9 @@ namespace MxDrivePackage {
 
                 if(partitionSize > diskAreaToUse.PartitionLength) partitionSize = diskAreaToUse.PartitionLength;
 
-                // The end is computed as a sector number from the byte size. For example, 1 MiB at
-                // 512 bytes per sector starting at 63 gives an end of 63 + 2048 = 2111.
-                long partitionEnd = partitionStart + (partitionSize / diskAreaToUse.BytesPerSector);
+                // The end is the partition's last sector, computed from the byte size. For example,
+                // 1 MiB at 512 bytes per sector starting at 63 gives an end of 63 + 2048 - 1 = 2110.
+                long partitionEnd = partitionStart + (partitionSize / diskAreaToUse.BytesPerSector) - 1;
 
                 IntPtr ptrPedPartition = LinuxFunctions.ped_partition_new(_nativeDisk,
                                                          partitionTypeToCreate,
@@ -255,7 +255,7 @@ namespace MxDrivePackage {
                     };
                 } else {
                     // After writing, the handles are released before re-reading the table. For
-                    // NTFS, the partition whose start matches the requested area is unmounted,
+                    // NTFS, the partition whose start matches the new partition's is unmounted,
                     // formatted quickly with mkntfs, and then remounted even if formatting failed.
                     this._commitJob = delegate() {
                         LinuxFunctions.ped_disk_commit_to_dev(_nativeDisk);
@@ -272,7 +272,7 @@ namespace MxDrivePackage {
                                 foreach(IHarddisk hdd_iter in backup.Harddisks) {
                                     if(hdd_iter.DevicePath == hdd.DevicePath) {
                                         foreach(IPartition p_iter in hdd_iter.OnlyPartitions) {
-                                            if(p_iter.StartingOffset == diskAreaToUse.StartingOffset) {
+                                            if(p_iter.StartingOffset == partitionStart * diskAreaToUse.BytesPerSector) {
                                                 DiskStream.UnmountVolumeLinux(p_iter);
                                                 try {
                                                     using(Process ntfsRun = new Process()) {

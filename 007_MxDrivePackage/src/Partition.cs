@@ -183,10 +183,10 @@ namespace MxDrivePackage
                 {
                     if (String.IsNullOrEmpty(this.MountPoint) == false)
                     {
-                        // The old mount point is unmounted and its directory deleted before the
-                        // new one is set. Delete fails if the directory is not empty.
+                        // The old mount point is unmounted and its directory deleted (unless it is
+                        // the new one) before the new one is set. Delete fails if it is not empty.
                         DiskStream.UnmountVolumeLinux(this);
-                        if (System.IO.Directory.Exists(this.MountPoint) == true)
+                        if (System.IO.Directory.Exists(this.MountPoint) == true && this.MountPoint != newMountPoint)
                             System.IO.Directory.Delete(this.MountPoint);
                     }
                     this._mountPoint = newMountPoint;

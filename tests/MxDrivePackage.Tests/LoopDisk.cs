@@ -3,6 +3,7 @@ namespace MxDrivePackage.Tests
     using System;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
 
     /// <summary>
     /// A loop device over an image file that the test makes in its own temporary folder, with an
@@ -12,12 +13,13 @@ namespace MxDrivePackage.Tests
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "mxdp-" + Guid.NewGuid().ToString("N"));
         public readonly string Device;
+        public readonly string Image;
 
         /// <param name="partitions">per entry: type, first sector, sectors</param>
         public LoopDisk(long size, params uint[][] partitions)
         {
             Directory.CreateDirectory(Folder);
-            var image = Path.Combine(Folder, "disk.img");
+            var image = Image = Path.Combine(Folder, "disk.img");
             var mbr = new byte[512];
             for (int i = 0; i < partitions.Length; i++)
             {
@@ -51,10 +53,36 @@ namespace MxDrivePackage.Tests
             return Device + "p" + number;
         }
 
+        /// <summary>Reads the image file's bytes (what the device wrote through to it).</summary>
+        public byte[] Read(long offset, int count)
+        {
+            var bytes = new byte[count];
+            using (var file = File.OpenRead(Image))
+            {
+                file.Position = offset;
+                file.Read(bytes, 0, count);
+            }
+            return bytes;
+        }
+
+        /// <summary>The folders where the device's partitions are mounted now.</summary>
+        public string[] MountPoints()
+        {
+            return File.ReadAllLines("/proc/mounts").Select(l => l.Split(' ')).Where(f => f[0] == Device || f[0].StartsWith(Device + "p")).Select(f => f[1]).ToArray();
+        }
+
         public void Dispose()
         {
             if (Device != null && Device.StartsWith("/dev/loop"))
+            {
+                // unmounts what the test or the code mounted, and the code's /mnt/loopNpM folders
+                foreach (var mountPoint in MountPoints())
+                    Run("umount", mountPoint, false);
+                foreach (var folder in Directory.Exists("/mnt") ? Directory.GetDirectories("/mnt", Path.GetFileName(Device) + "*") : new string[0])
+                    if (folder == "/mnt/" + Path.GetFileName(Device) || folder.StartsWith("/mnt/" + Path.GetFileName(Device) + "p"))
+                        Directory.Delete(folder);
                 Run("losetup", "-d " + Device, false);
+            }
             Directory.Delete(Folder, true);
         }
 

@@ -18,9 +18,10 @@ namespace MxDrivePackage.Tests
 
         /// <summary>
         /// Writes an image of the clusters marked used in the bitmap (bit c&amp;7 of byte c&gt;&gt;3);
-        /// returns the offset of the compressed data.
+        /// returns the offset of the compressed data. With a volume, the heading and the clusters
+        /// are taken from its bytes (cluster c at heading + c * ClusterSize), else made up.
         /// </summary>
-        public static long Write(string path, byte[] bitmap, string identifier = "BELRINOR_IMAGE")
+        public static long Write(string path, byte[] bitmap, string identifier = "BELRINOR_IMAGE", byte[] volume = null, int headingSectors = HeadingSectors, ulong volumeSize = 0)
         {
             var type = typeof(ImageHeaderV3);
             var header = new byte[Marshal.SizeOf(type)];
@@ -34,11 +35,11 @@ namespace MxDrivePackage.Tests
             Put(header, type, "ullClustersInVolumeBitmap", BitConverter.GetBytes((ulong)bitmap.Length * 8));
             Put(header, type, "ullUsedClustersInPartition", BitConverter.GetBytes((ulong)used));
             Put(header, type, "ulClusterSize", BitConverter.GetBytes((uint)ClusterSize));
-            Put(header, type, "ullFinalVolumeSize", BitConverter.GetBytes((ulong)bitmap.Length * 8 * ClusterSize));
+            Put(header, type, "ullFinalVolumeSize", BitConverter.GetBytes(volumeSize != 0 ? volumeSize : (ulong)bitmap.Length * 8 * ClusterSize));
             Put(header, type, "ucFileSystemString", Encoding.ASCII.GetBytes("NTFS"));
             Put(header, type, "ucComment", Encoding.Unicode.GetBytes("test image"));
             Put(header, type, "ucPartitionLabel", Encoding.Unicode.GetBytes("DATA"));
-            Put(header, type, "llImageHeadingSectors", BitConverter.GetBytes((long)HeadingSectors));
+            Put(header, type, "llImageHeadingSectors", BitConverter.GetBytes((long)headingSectors));
             Put(header, type, "ulSectorsPerCluster", BitConverter.GetBytes((uint)SectorsPerCluster));
             var stamp = type.GetNestedType("Timestamp", BindingFlags.NonPublic);
             int at = Marshal.OffsetOf(type, "tsBackupTimeStamp").ToInt32();
@@ -47,14 +48,24 @@ namespace MxDrivePackage.Tests
             for (int i = 0; i < parts.Length; i++)
                 BitConverter.GetBytes((ushort)values[i]).CopyTo(header, at + Marshal.OffsetOf(stamp, parts[i]).ToInt32());
 
+            int headingBytes = headingSectors * ClusterSize / SectorsPerCluster;
+            var heading = new byte[headingBytes];
             var data = new byte[used * ClusterSize];
-            for (int i = 0; i < data.Length; i++)
-                data[i] = (byte)("cluster data " + i / ClusterSize)[i % 14];
+            if (volume == null)
+                for (int i = 0; i < data.Length; i++)
+                    data[i] = (byte)("cluster data " + i / ClusterSize)[i % 14];
+            else
+            {
+                Array.Copy(volume, heading, headingBytes);
+                for (int c = 0, n = 0; c < bitmap.Length * 8; c++)
+                    if (((bitmap[c >> 3] >> (c & 7)) & 1) != 0)
+                        Array.Copy(volume, headingBytes + c * ClusterSize, data, n++ * ClusterSize, ClusterSize);
+            }
             using (var file = File.Create(path))
             {
                 file.Write(header, 0, header.Length);
                 file.Write(bitmap, 0, bitmap.Length);
-                file.Write(new byte[HeadingSectors * ClusterSize / SectorsPerCluster], 0, HeadingSectors * ClusterSize / SectorsPerCluster);
+                file.Write(heading, 0, headingBytes);
                 long start = file.Position;
                 file.WriteByte(0x78);
                 file.WriteByte(0x9C);
