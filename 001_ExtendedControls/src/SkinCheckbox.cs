@@ -57,30 +57,7 @@ namespace ExtendedControls
 
     protected override void OnPaint(PaintEventArgs e)
     {
-      Graphics g = e.Graphics;
-      Rectangle bounds = ClientRectangle;
-      g.Clear(Parent != null ? Parent.BackColor : BackColor);
-
-      SkinState state = !Enabled ? SkinState.Disabled : Checked ? SkinState.Selected : _hover ? SkinState.Highlighted : SkinState.Normal;
-      int boxWidth = 0;
-      try
-      {
-        ImageObject imageObject = SkinImage.Instance.Checkbox;
-        Size size = imageObject.GetImage(state).Size;
-        // The box sits at the left, at the top for the top alignments, else in the middle.
-        int top = (TextAlign & (ContentAlignment.TopLeft | ContentAlignment.TopCenter | ContentAlignment.TopRight)) != 0 ? 0 : (bounds.Height - size.Height) / 2;
-        SkinDraw.DrawImage(g, imageObject, new Rectangle(bounds.Left, bounds.Top + top, size.Width, size.Height), state);
-        boxWidth = size.Width + 4;
-      }
-      catch { }
-
-      TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.NoPadding;
-      if ((TextAlign & (ContentAlignment.TopLeft | ContentAlignment.TopCenter | ContentAlignment.TopRight)) == 0)
-      {
-        flags |= TextFormatFlags.VerticalCenter;
-      }
-      Rectangle textBounds = Rectangle.FromLTRB(bounds.Left + boxWidth, bounds.Top, bounds.Right, bounds.Bottom);
-      SkinDraw.DrawText(g, Text, Font, textBounds, Enabled ? ForeColor : Color.FromKnownColor(KnownColor.GrayText), flags);
+      SkinDraw.DrawCheckable(this, e.Graphics, () => SkinImage.Instance.Checkbox, Checked, _hover, TextAlign);
     }
   }
 }

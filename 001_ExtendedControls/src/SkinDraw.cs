@@ -44,5 +44,32 @@ namespace ExtendedControls
       }
       g.InterpolationMode = mode;
     }
+
+    /// <summary>
+    /// Paints a skinned check box or radio button: the slice before the text, at the top for the
+    /// top alignments, else in the middle; checked shows the selected state.
+    /// </summary>
+    public static void DrawCheckable(ButtonBase control, Graphics g, Func<ImageObject> slice, bool isChecked, bool hover, ContentAlignment textAlign)
+    {
+      Rectangle bounds = control.ClientRectangle;
+      g.Clear(control.Parent != null ? control.Parent.BackColor : control.BackColor);
+
+      SkinState state = !control.Enabled ? SkinState.Disabled : isChecked ? SkinState.Selected : hover ? SkinState.Highlighted : SkinState.Normal;
+      bool top = (textAlign & (ContentAlignment.TopLeft | ContentAlignment.TopCenter | ContentAlignment.TopRight)) != 0;
+      int boxWidth = 0;
+      // A type-initialization failure from SkinImage is swallowed, as in SkinLabel.
+      try
+      {
+        ImageObject imageObject = slice();
+        Size size = imageObject.GetImage(state).Size;
+        DrawImage(g, imageObject, new Rectangle(bounds.Left, bounds.Top + (top ? 0 : (bounds.Height - size.Height) / 2), size.Width, size.Height), state);
+        boxWidth = size.Width + 4;
+      }
+      catch { }
+
+      TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.NoPadding | (top ? TextFormatFlags.Default : TextFormatFlags.VerticalCenter);
+      Rectangle textBounds = Rectangle.FromLTRB(bounds.Left + boxWidth, bounds.Top, bounds.Right, bounds.Bottom);
+      DrawText(g, control.Text, control.Font, textBounds, control.Enabled ? control.ForeColor : Color.FromKnownColor(KnownColor.GrayText), flags);
+    }
   }
 }
