@@ -425,8 +425,8 @@ namespace MxDrivePackage
             //mount new target
             var list = new List<Exception>();
                 // After mirroring, the partition table is reread until the device links of the
-                // target's partitions line up by index with the source's, or until 5 seconds have
-                // passed.
+                // target disk's partitions are there (named like the source volume's), or until
+                // 5 seconds have passed.
                 var sw = Stopwatch.StartNew();
                 bool retry = true;
                 while (retry)
@@ -441,13 +441,10 @@ namespace MxDrivePackage
                             {
                                 if (disk.DevicePath == targetVolume.Harddisk.DevicePath)
                                 {
-                                    for (int i = 0; i < sourceVolume.Harddisk.OnlyPartitions.Count; i++)
+                                    for (int i = 0; i < disk.OnlyPartitions.Count; i++)
                                     {
-                                        var srcpartition = sourceVolume.Harddisk.OnlyPartitions[i];
+                                        var srcpartition = sourceVolume;
                                         var srclink = srcpartition.LinkName;
-                                        // This assumes the target disk lists at least as many
-                                        // partitions as the source. A shorter list throws, and the
-                                        // exception is caught and retried like any other.
                                         var dstpartition = disk.OnlyPartitions[i];
                                         var dstlink = dstpartition.LinkName;
 

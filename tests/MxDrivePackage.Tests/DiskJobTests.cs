@@ -79,6 +79,23 @@ namespace MxDrivePackage.Tests
         }
 
         [Fact]
+        public void MirrorVolumeOntoADiskWithFewerPartitions()
+        {
+            using (var disk = new LoopDisk(32 << 20, P1, P2, P3))
+            using (var other = new LoopDisk(16 << 20, P2))
+            {
+                var volume = Ntfs(disk);
+                var source = Part(List(disk), 1);
+                var target = Part(List(other), 1);
+                Environment.SetEnvironmentVariable("MXDRIVEPACKAGE_DEVICES", disk.Device + ":" + other.Device);
+
+                new MxDriveBackup().MirrorVolume(target, source, long.MaxValue, null);
+
+                Assert.Equal(volume, other.Read(10240 * 512, Volume));
+            }
+        }
+
+        [Fact]
         public void MirrorVolumeGivesUpWhenTheTargetDiskIsNoLongerListed()
         {
             using (var disk = new LoopDisk(32 << 20, P1, P2))
