@@ -30,7 +30,7 @@ namespace Skinning
             // Example: Width 200, Minimum 0, Maximum 9 gives step 20, so Value 5 centres the
             // marker at x 100.
             double step = (double)Width / (Maximum - Minimum + 1);
-            int v = (int)Math.Round(Value * step);
+            int v = (int)Math.Round((Value - Minimum) * step);
 
             // The marker is 20 pixels wide, centred on v, and 10 pixels high along the top edge.
             Rectangle r = new Rectangle(v - 10, 0, 20, 10);

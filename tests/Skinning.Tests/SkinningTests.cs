@@ -99,6 +99,18 @@ namespace Skinning.Tests
             }
         }
 
+        [Fact]
+        public void TrackBarMarkerCountsFromMinimum()
+        {
+            using (SkinTrackBar bar = new SkinTrackBar { Minimum = 10, Maximum = 19, Value = 15, Width = 200 })
+            using (Bitmap bitmap = new Bitmap(bar.Width, bar.Height))
+            {
+                bar.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                int[] blue = Enumerable.Range(0, bitmap.Width).Where(x => bitmap.GetPixel(x, 5).ToArgb() == Color.Blue.ToArgb()).ToArray();
+                Assert.Equal(new[] { 90, 109 }, new[] { blue.First(), blue.Last() });
+            }
+        }
+
         /// <summary>Builds a SkinLoader, whose constructor is private, over the given skin configuration.</summary>
         static SkinLoader LoadSkin(string xml)
         {

@@ -4,6 +4,7 @@ namespace System.Common.Tests
     using System.Common.Connecting;
     using System.Common.Core;
     using System.Diagnostics;
+    using System.Linq;
     using System.Net;
     using System.Net.Sockets;
     using System.Threading;
@@ -51,6 +52,37 @@ namespace System.Common.Tests
                 Assert.Equal("remote error", rx.SignalError);
                 Assert.Equal(new[] { TcpDirect.ERROR, TcpDirect.OK }, statuses.GetRange(0, 2));
                 Assert.Throws<Runtime.Serialization.SerializationException>(() => server.AddTxChannel("Bad", out IChannelReadWriteT<Thread> bad));
+            }
+        }
+
+        [Fact]
+        public void TcpDeMuxReportsAValueItCannotSendOnceAndSendsTheNextOne()
+        {
+            var port = FreePort();
+            using (var server = new TcpDeMux(true, "127.0.0.1", port))
+            using (var client = new TcpDeMux(false, "127.0.0.1", port))
+            {
+                IChannelReadWriteT<List<object>> tx;
+                IChannelReadT<List<object>> rx;
+                server.AddTxChannel("Any", out tx);
+                client.AddRxChannel("Any", out rx);
+                var sets = 0;
+                tx.SignalSet += (s, e) => sets++;
+
+                tx.SourceValueT = new List<object> { Thread.CurrentThread };
+
+                Assert.Equal(2, sets);
+                Assert.Contains("SerializationException", tx.SignalError);
+                var watch = Stopwatch.StartNew();
+                while (rx.SignalValueT == null && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    server.Process();
+                    client.Process();
+                    if (server.IsConnected)
+                        tx.SourceT = new SignalT<List<object>>(new List<object> { "later" }, "");
+                    Thread.Sleep(10);
+                }
+                Assert.Equal("later", rx.SignalValueT.Single());
             }
         }
     }

@@ -50,7 +50,8 @@ namespace System.Common.Connecting
             channel = channelSource;
             Add(name, channel);
             _txChannels[name] = channel;
-            channel.SignalSet += (sender, e) =>
+            EventHandler send = null;
+            send = (sender, e) =>
             {
                 try
                 {
@@ -63,9 +64,13 @@ namespace System.Common.Connecting
                 }
                 catch (Exception ex)
                 {
+                    // reported on the channel without sending the same value again
+                    channelSource.SignalSet -= send;
                     channelSource.SourceError = ex.ToString();
+                    channelSource.SignalSet += send;
                 }
             };
+            channel.SignalSet += send;
         }
 
         public void AddRxChannel<T>(String name, out IChannelReadT<T> channel)
