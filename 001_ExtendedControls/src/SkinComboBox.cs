@@ -28,10 +28,6 @@ namespace ExtendedControls
       {
         return _dockInTitleBar;
       }
-      set
-      {
-        _dockInTitleBar = value;
-      }
     }
   }
 }

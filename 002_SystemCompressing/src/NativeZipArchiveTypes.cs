@@ -7,18 +7,6 @@ namespace System.Compressing
 	/// </summary>
 	internal enum OpenMode
 	{
-		/// <summary>
-		/// open an existing archive
-		/// </summary>
-		Open = 0,
-		/// <summary>
-		/// open an existing archive for reading only
-		/// </summary>
-		OpenReadOnly = 1,
-		/// <summary>
-		/// create a new archive
-		/// </summary>
-		Create = 2
 	}
 
 	/// <summary>
@@ -26,14 +14,6 @@ namespace System.Compressing
 	/// </summary>
 	internal enum CloseAfterException
 	{
-		/// <summary>
-		/// normal close, no exception occurred
-		/// </summary>
-		None = 0,
-		/// <summary>
-		/// close after an exception, write nothing more
-		/// </summary>
-		AfterException = 1
 	}
 
 	/// <summary>
@@ -41,18 +21,6 @@ namespace System.Compressing
 	/// </summary>
 	internal enum FileFindCaseSensitivity
 	{
-		/// <summary>
-		/// the default of the system
-		/// </summary>
-		Default = 0,
-		/// <summary>
-		/// case sensitive
-		/// </summary>
-		Sensitive = 1,
-		/// <summary>
-		/// case insensitive
-		/// </summary>
-		Insensitive = 2
 	}
 
 	/// <summary>
@@ -60,14 +28,6 @@ namespace System.Compressing
 	/// </summary>
 	internal enum Smartness
 	{
-		/// <summary>
-		/// no smartness
-		/// </summary>
-		None = 0,
-		/// <summary>
-		/// store the file when compressing would make it larger
-		/// </summary>
-		CheckForEfficiency = 1
 	}
 
 	/// <summary>

@@ -5,19 +5,5 @@ namespace MxLanguage {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public class MxContentMenuManager {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        public static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    resourceMan = new global::System.Resources.ResourceManager("MxLanguage.MxContentMenuManager", typeof(MxContentMenuManager).Assembly);
-                }
-                return resourceMan;
-            }
-        }
     }
 }

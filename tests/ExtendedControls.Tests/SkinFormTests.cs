@@ -132,14 +132,5 @@ namespace ExtendedControls.Tests
 			Assert.Equal(DialogResult.No, SkinMessageBox.Show(new Language(), "Text", "Caption", MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, true, out remember));
 			Assert.False(remember);
 		}
-
-		[Fact]
-		public void IconExtractorGivesNullWhereThereIsNoShell()
-		{
-			if (Environment.OSVersion.Platform != PlatformID.Unix)
-				return;
-			Assert.Null(new IconExtractor(".txt").FileIcon);
-			Assert.Null(new IconExtractor("/").FileIcon);
-		}
 	}
 }

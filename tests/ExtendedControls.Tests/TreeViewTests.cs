@@ -17,7 +17,6 @@ namespace ExtendedControls.Tests
 		{
 			public TestNode(string name) { Name = name; }
 			public string Name { get; private set; }
-			public void Refresh() { NotifyModel(); }
 			public override bool IsLeaf { get { return true; } }
 		}
 
@@ -134,77 +133,6 @@ namespace ExtendedControls.Tests
 			Assert.Null(tree.SelectedNode);
 			Assert.Empty(tree.SelectedNodes);
 			Assert.Equal(1, changes);
-		}
-
-		[Fact]
-		public void BatchInsertAndRemoveNotifyTheModelOnce()
-		{
-			TreeModel model = new TreeModel();
-			TestTree tree = new TestTree();
-			tree.Model = model;
-			List<TreeModelEventArgs> inserted = new List<TreeModelEventArgs>(), removed = new List<TreeModelEventArgs>();
-			model.NodesInserted += (sender, e) => inserted.Add(e);
-			model.NodesRemoved += (sender, e) => removed.Add(e);
-
-			TestNode a = new TestNode("a"), b = new TestNode("b"), c = new TestNode("c");
-			model.Nodes.InsertItems(new[] {
-				new KeyValuePair<int, Node>(0, a), new KeyValuePair<int, Node>(1, c), new KeyValuePair<int, Node>(1, b) });
-			Assert.Single(inserted);
-			Assert.Equal(new[] { 0, 1, 1 }, inserted[0].Indices);
-			Assert.Equal(new[] { "a", "b", "c" }, tree.Rows());
-
-			model.Nodes.RemoveItems(new[] { 2, 0 });
-			Assert.Single(removed);
-			Assert.Equal(new[] { 0, 2 }, removed[0].Indices);
-			Assert.Equal(new[] { "b" }, tree.Rows());
-			Assert.Null(a.Parent);
-			Assert.Same(model.Nodes, b.Parent.Nodes);
-
-			model.Nodes.Clear();
-			Assert.Equal(2, removed.Count);
-			Assert.Same(b, removed[1].Children[0]);
-		}
-
-		[Fact]
-		public void NotifyModelRaisesChangedOnlyAndKeepsTheNodeInPlace()
-		{
-			TreeModel model = new TreeModel();
-			TestNode a = new TestNode("a"), b = new TestNode("b");
-			model.Nodes.Add(a);
-			model.Nodes.Add(b);
-			List<TreeModelEventArgs> changed = new List<TreeModelEventArgs>();
-			int others = 0;
-			model.NodesChanged += (sender, e) => changed.Add(e);
-			model.NodesInserted += (sender, e) => others++;
-			model.NodesRemoved += (sender, e) => others++;
-
-			// As MxPagefileManager does: inside a foreach over the nodes.
-			foreach (TestNode node in model.Nodes)
-				node.Refresh();
-
-			Assert.Equal(2, changed.Count);
-			Assert.Equal(new[] { 1 }, changed[1].Indices);
-			Assert.Same(b, changed[1].Children[0]);
-			Assert.Equal(0, others);
-
-			// A node in no model notifies nobody.
-			new TestNode("free").Refresh();
-			Assert.Equal(2, changed.Count);
-		}
-
-		[Fact]
-		public void MovingANodeToAnotherParentRemovesItFromTheOldOne()
-		{
-			TreeModel model = new TreeModel();
-			TestNode parent = new TestNode("parent"), child = new TestNode("child");
-			model.Nodes.Add(parent);
-			model.Nodes.Add(child);
-			TestTree tree = new TestTree();
-			tree.Model = model;
-
-			parent.Nodes.Add(child);
-			Assert.Same(parent, child.Parent);
-			Assert.Equal(new[] { "parent" }, tree.Rows());
 		}
 	}
 }

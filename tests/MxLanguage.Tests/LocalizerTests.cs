@@ -6,7 +6,7 @@ namespace MxLanguage.Tests
     public class LocalizerTests
     {
         [Fact]
-        public void ApplyResources_SetsNestedControlsByName_AndLeavesOthers()
+        public void ApplyResourcesSetsNestedControlsByNameAndLeavesOthers()
         {
             using (var form = new Form())
             {

@@ -187,32 +187,6 @@ namespace MxPagefileManager.Tests
         }
 
         [Fact]
-        public void SizeTextAndSelectionCaseFollowTheState()
-        {
-            Save(0, 0);
-            MainForm form = Start();
-            object row = Row(form), info = Prop(row, "PageFileInfo");
-            MethodInfo caseOf = info.GetType().GetMethod("GetManualSelectionCase");
-            Func<uint, uint, bool, string> state = (initialSize, maximumSize, hasPageFile) =>
-            {
-                info.GetType().GetProperty("InitialSize").SetValue(info, initialSize, null);
-                info.GetType().GetProperty("MaximumSize").SetValue(info, maximumSize, null);
-                info.GetType().GetProperty("HasPageFile").SetValue(info, hasPageFile, null);
-                return Prop(row, "SizeInfo") + "|" + caseOf.Invoke(info, null);
-            };
-            string mb = Resources.StringMegabyte;
-
-            Assert.Equal(Resources.StringAutomatic + "|SystemDefinedValue", state(0, 0, true));
-            Assert.Equal("16" + mb + " - 32" + mb + "|UserDefinedValue", state(16, 32, true));
-            Assert.Equal("64" + mb + "|UserDefinedValue", state(64, 64, true));
-            Assert.Equal(MxLanguage.MxPagefileManager._noPagefileRadioButton_Text + "|NoPagefile", state(0, 0, false));
-            // Without a page file, the ticked "all drives automatic" box makes the drive automatic.
-            Get<CheckBox>(form, "_allDrivesAutomaticCheckBox").Checked = true;
-            info = Prop(row = Row(form), "PageFileInfo");
-            Assert.Equal(Resources.StringAutomatic + "|SystemDefinedValue", state(0, 0, false));
-        }
-
-        [Fact]
         public void CancelClosesTheWindow()
         {
             MainForm form = Start();

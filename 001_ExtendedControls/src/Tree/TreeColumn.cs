@@ -59,12 +59,5 @@ namespace ExtendedControls.Tree
 			item._owner = _owner;
 			_owner.Invalidate();
 		}
-
-		protected override void RemoveItem(int index)
-		{
-			this[index]._owner = null;
-			base.RemoveItem(index);
-			_owner.Invalidate();
-		}
 	}
 }

@@ -97,7 +97,7 @@ namespace ExtendedControls.Tree
 			get { return _rowHeight; }
 			set
 			{
-				_rowHeight = Math.Max(1, value);
+				_rowHeight = value;
 				UpdateScrollBar();
 				Invalidate();
 			}
@@ -278,28 +278,6 @@ namespace ExtendedControls.Tree
 			}
 		}
 
-		protected override void OnMouseWheel(MouseEventArgs e)
-		{
-			base.OnMouseWheel(e);
-			if (_vScrollBar.Visible)
-			{
-				int max = _vScrollBar.Maximum - _vScrollBar.LargeChange + 1;
-				_vScrollBar.Value = Math.Max(0, Math.Min(max, _vScrollBar.Value - e.Delta / 120 * 3));
-			}
-		}
-
-		protected override void OnGotFocus(EventArgs e)
-		{
-			Invalidate();
-			base.OnGotFocus(e);
-		}
-
-		protected override void OnLostFocus(EventArgs e)
-		{
-			Invalidate();
-			base.OnLostFocus(e);
-		}
-
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;
@@ -317,9 +295,8 @@ namespace ExtendedControls.Tree
 				context.DrawSelection = DrawSelectionMode.None;
 				if (_selection.Contains(row))
 				{
-					context.DrawSelection = Focused ? DrawSelectionMode.Active : DrawSelectionMode.Inactive;
-					using (Brush brush = new SolidBrush(Focused ? SystemColors.Highlight : SystemColors.Control))
-						g.FillRectangle(brush, 0, y, ClientSize.Width, _rowHeight);
+					context.DrawSelection = DrawSelectionMode.Active;
+					g.FillRectangle(SystemBrushes.Highlight, 0, y, ClientSize.Width, _rowHeight);
 				}
 				if (_columns.Count == 0)
 				{

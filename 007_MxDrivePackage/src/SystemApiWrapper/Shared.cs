@@ -8,10 +8,7 @@ namespace SystemApiWrapper
     /// </summary>
     public interface IDiskGeometry
     {
-        MediaType MediaType { get; }
-        long Cylinders { get; }
         uint TracksPerCylinder { get; }
-        uint SectorsPerTrack { get; }
         uint BytesPerSector { get; }
         /// <summary>
         /// Size of the disk in bytes.
@@ -24,8 +21,6 @@ namespace SystemApiWrapper
     /// </summary>
     public enum MediaType
     {
-        Unknown = 0,
-        RemovableMedia = 11,
         FixedMedia = 12,
     }
 
@@ -75,7 +70,6 @@ namespace SystemApiWrapper
     /// </summary>
     internal enum NtStatusEnum : uint
     {
-        Success = 0,
         NotImplemented = 0xC0000002,
         NotSupported = 0xC00000BB,
     }

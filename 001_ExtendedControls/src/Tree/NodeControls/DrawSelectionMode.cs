@@ -1,13 +1,11 @@
 namespace ExtendedControls.Tree.NodeControls
 {
 	/// <summary>
-	/// How a row's selection is drawn: not selected, selected in a focused view, or selected in a
-	/// view without focus.
+	/// How a row's selection is drawn: not selected, or selected.
 	/// </summary>
 	public enum DrawSelectionMode
 	{
 		None,
-		Active,
-		Inactive
+		Active
 	}
 }
