@@ -159,7 +159,38 @@ namespace MxPagefileManager.Tests
         }
 
         [Fact]
-        public void AllDrivesAutomaticResetsTheRowsAndApplySavesThem()
+        public void AppliedSizesStayInTheirRowAndASecondApplyKeepsThem()
+        {
+            MainForm form = Start();
+            Get<CheckBox>(form, "_allDrivesAutomaticCheckBox").Checked = false;
+            Select(form, Row(form));
+            Get<RadioButton>(form, "_userDefinedSizeRadioButton").Checked = true;
+            Get<NumericUpDown>(form, "_maxSizeUpDown").Value = 200;
+            Get<NumericUpDown>(form, "_minSizeUpDown").Value = 100;
+            Click(form, "_useTheseSettingsButton");
+
+            Assert.Equal("100" + Resources.StringMegabyte + " - 200" + Resources.StringMegabyte, Prop(Row(form), "SizeInfo"));
+            Click(form, "_useTheseSettingsButton");
+            Assert.Equal(new[] { PagefileName + " 100 200" }, Saved());
+        }
+
+        [Fact]
+        public void SelectingADriveWithLessFreeSpaceThanTheSizesKeepsItsOwnSetting()
+        {
+            // A saved maximum above the free space puts the up-downs above it.
+            Save(16, uint.MaxValue);
+            MainForm form = Start();
+            Select(form, Row(form));
+            Get<RadioButton>(form, "_noPagefileRadioButton").Checked = true;
+            Click(form, "_useTheseSettingsButton");
+            Select(form, Row(form));
+
+            Assert.True(Get<RadioButton>(form, "_noPagefileRadioButton").Checked);
+            Assert.Equal(MxLanguage.MxPagefileManager._noPagefileRadioButton_Text, Prop(Row(form), "SizeInfo"));
+        }
+
+        [Fact]
+        public void AllDrivesAutomaticResetsTheRowsAndApplyLeavesNoEntries()
         {
             Save(16, 32);
             MainForm form = Start();
@@ -170,8 +201,11 @@ namespace MxPagefileManager.Tests
             Assert.Equal(Resources.StringAutomatic, Prop(Row(form), "SizeInfo"));
             Click(form, "_useTheseSettingsButton");
 
-            // The drive read at start keeps an entry, now with both sizes 0 (system-managed).
-            Assert.Equal(new[] { PagefileName + " 0 0" }, Saved());
+            // No entries, which a new start reads as all drives automatic.
+            Assert.Empty(Saved());
+            form = Start();
+            Assert.True(Get<CheckBox>(form, "_allDrivesAutomaticCheckBox").Checked);
+            Assert.False(Get<TreeViewAdv>(form, "treeViewAdv1").Enabled);
         }
 
         [Fact]

@@ -511,7 +511,7 @@ namespace MxPagefileManager
                 {
                     info = new PagefileInfo(drive, () => _allDrivesAutomaticCheckBox.Checked);
                     // Contains and IndexOf use PagefileInfo's equality, so a drive with an entry
-                    // read at start shows that entry instead of the fresh one.
+                    // read at start or just applied shows that entry instead of the fresh one.
                     if (_list.Contains(info))
                     {
                         info = _list[_list.IndexOf(info)];
@@ -581,6 +581,7 @@ namespace MxPagefileManager
             // The sizes are read first: checking a radio button or setting an up-down writes the
             // up-downs' values into the selected drive's PagefileInfo.
             uint initialSize = info.InitialSize, maximumSize = info.MaximumSize;
+            bool hasPageFile = info.HasPageFile;
             // Maximum is set before Value because NumericUpDown rejects a Value above its
             // Maximum, and for every case, as the user may switch to a user-defined size. FreeSpace
             // is in bytes and is turned into megabytes, so 10737418240 bytes gives 10240. Taking the
@@ -588,6 +589,11 @@ namespace MxPagefileManager
             // exceeds the free space.
             _minSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)initialSize);
             _maxSizeUpDown.Maximum = Math.Max((decimal)(info.FreeSpace / 1024 / 1024), (decimal)maximumSize);
+            // A Maximum below an up-down's Value lowers that Value, and its ValueChanged handler
+            // writes the lowered sizes into this drive, so what was read above is put back.
+            info.HasPageFile = hasPageFile;
+            info.InitialSize = initialSize;
+            info.MaximumSize = maximumSize;
 
             switch (info.GetManualSelectionCase())
             {
@@ -764,15 +770,19 @@ namespace MxPagefileManager
 
         private void _useTheseSettingsButton_Click(object sender, EventArgs e)
         {
-            // Every listed drive is saved, not only the changed ones.
+            // Every listed drive is saved, not only the changed ones. With all drives automatic none
+            // is, and SetPropertyValues saves the empty list as no entries.
             List<PagefileInfo> infoList = new List<PagefileInfo>();
             foreach (MyNode node in _treeModel.Nodes)
             {
-                infoList.Add(node.PageFileInfo);
+                if (!_allDrivesAutomaticCheckBox.Checked)
+                    infoList.Add(node.PageFileInfo);
             }
 
+            // The settings just applied are what Fill shows.
+            _list = new ReadOnlyCollection<PagefileInfo>(infoList);
             Win32_Pagefile pageFiles = new Win32_Pagefile();
-            pageFiles.SetPropertyValues(new ReadOnlyCollection<PagefileInfo>(infoList), () => false);
+            pageFiles.SetPropertyValues(_list, () => false);
 
             Fill();
         }
