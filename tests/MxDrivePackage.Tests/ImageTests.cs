@@ -97,5 +97,17 @@ namespace MxDrivePackage.Tests
             var ex = Assert.Throws<DrivePackageException>(() => new MxDriveBackup().TestImageExtraction(file, null, null));
             Assert.Equal(DrivePackageStatus.ImageDataError, ex.ExceptionCause);
         }
+
+        [Fact]
+        public void TestImageExtractionReportsACutImage()
+        {
+            var file = Path.Combine(_folder, "cut.img");
+            long start = TestImage.Write(file, Bitmap);
+            using (var stream = new FileStream(file, FileMode.Open))
+                stream.SetLength((start + stream.Length) / 2);
+
+            var ex = Assert.Throws<DrivePackageException>(() => new MxDriveBackup().TestImageExtraction(file, null, null));
+            Assert.Equal(DrivePackageStatus.ImageDataError, ex.ExceptionCause);
+        }
     }
 }

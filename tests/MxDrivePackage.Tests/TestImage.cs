@@ -6,6 +6,7 @@ namespace MxDrivePackage.Tests
     using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Text;
+    using ICSharpCode.SharpZipLib.Checksum;
 
     /// <summary>
     /// Builds image files: the header with its fields at the offsets of ImageHeaderV3's own layout,
@@ -71,6 +72,9 @@ namespace MxDrivePackage.Tests
                 file.WriteByte(0x9C);
                 using (var deflate = new DeflateStream(file, CompressionMode.Compress, true))
                     deflate.Write(data, 0, data.Length);
+                var adler = new Adler32();
+                adler.Update(data);
+                for (int shift = 24; shift >= 0; shift -= 8) file.WriteByte((byte)(adler.Value >> shift));
                 return start;
             }
         }

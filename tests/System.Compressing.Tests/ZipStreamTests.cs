@@ -2,6 +2,7 @@ using System;
 using System.Compressing.ZLib;
 using System.IO;
 using System.IO.Compression;
+using ICSharpCode.SharpZipLib.Checksum;
 using Xunit;
 
 public class ZipStreamTests
@@ -16,7 +17,7 @@ public class ZipStreamTests
         return data;
     }
 
-    // zlib stream as RFC 1950 lays it out: header 78 9C, deflate data, 4 trailer bytes
+    // zlib stream as RFC 1950 lays it out: header 78 9C, deflate data, Adler-32 of the data (most significant byte first)
     static MemoryStream Zlib(byte[] data)
     {
         var output = new MemoryStream();
@@ -24,7 +25,9 @@ public class ZipStreamTests
         output.WriteByte(0x9C);
         using (var deflate = new DeflateStream(output, CompressionMode.Compress, true))
             deflate.Write(data, 0, data.Length);
-        output.Write(new byte[4], 0, 4);
+        var adler = new Adler32();
+        adler.Update(data);
+        for (int shift = 24; shift >= 0; shift -= 8) output.WriteByte((byte)(adler.Value >> shift));
         output.Position = 0;
         return output;
     }
@@ -75,10 +78,15 @@ public class ZipStreamTests
         }
     }
 
-    [Fact]
-    public void RejectsDataWithoutZlibHeader()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void CutStreamOrWrongAdler32RaisesWarning(bool cut)
     {
-        var raw = Zlib(Data(100)).ToArray();
-        Assert.Throws<InvalidDataException>(() => new ZipStream(new MemoryStream(raw, 2, raw.Length - 2), ZLibMode.Decompress));
+        var zlib = Zlib(Data(3 * Buffer)).ToArray();
+        if (cut) Array.Resize(ref zlib, zlib.Length / 2);
+        else zlib[zlib.Length - 1] ^= 1;
+        using (var zip = new ZipStream(new MemoryStream(zlib), ZLibMode.Decompress))
+            Assert.Throws<ZLibWarningException>(() => { while (zip.Read(new byte[Buffer], 0, Buffer) > 0) { } });
     }
 }

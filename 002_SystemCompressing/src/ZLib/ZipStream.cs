@@ -2,27 +2,25 @@ namespace System.Compressing.ZLib
 {
 	using System;
 	using System.IO;
-	using System.IO.Compression;
+	using ICSharpCode.SharpZipLib;
+	using ICSharpCode.SharpZipLib.Zip.Compression;
+	using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 	/// <summary>
-	/// Reads a zlib stream (RFC 1950): the 2-byte zlib header, then the deflate data.
+	/// Reads a zlib stream (RFC 1950): the 2-byte zlib header, the deflate data, the Adler-32 trailer.
 	/// </summary>
 	/// <remarks>
-	/// The deflate data is inflated by the framework's DeflateStream. Read fills the whole
-	/// request unless the data ends, so that a reader can advance by whole clusters.
+	/// SharpZipLib's InflaterInputStream checks the header, inflates the data and checks that it ends
+	/// with the right Adler-32. Read fills the whole request unless the data ends, so that a reader
+	/// can advance by whole clusters.
 	/// </remarks>
 	public class ZipStream : Stream
 	{
-		/// <summary>
-		/// Inflate in steps of this size, so that corrupt data loses at most one step of the bytes before it.
-		/// </summary>
-		private const int Step = 16 * 1024;
-
-		private readonly DeflateStream _deflate;
-		private long _position;
+		private readonly Inflater _inflater = new Inflater();
+		private readonly InflaterInputStream _inflate;
 
 		/// <summary>
-		/// Reads the zlib header of the stream at its current position.
+		/// Reads the zlib stream from the current position of stream; the header is checked by the first Read.
 		/// </summary>
 		/// <param name="stream">the compressed stream, closed with this stream</param>
 		/// <param name="mode">only ZLibMode.Decompress is supported</param>
@@ -31,12 +29,7 @@ namespace System.Compressing.ZLib
 			if (stream == null) throw new ArgumentNullException("stream");
 			if (mode != ZLibMode.Decompress) throw new NotSupportedException("ZipStream only decompresses");
 
-			// CMF: method 8 (deflate), window at most 32K; FLG: no preset dictionary, CMF*256+FLG a multiple of 31
-			int cmf = stream.ReadByte();
-			int flg = stream.ReadByte();
-			if (flg < 0 || (cmf & 0x0F) != 8 || (cmf >> 4) > 7 || (flg & 0x20) != 0 || (cmf * 256 + flg) % 31 != 0)
-				throw new InvalidDataException("no zlib header");
-			_deflate = new DeflateStream(stream, CompressionMode.Decompress);
+			_inflate = new InflaterInputStream(stream, _inflater);
 			BufferSize = 1024 * 1024;
 		}
 
@@ -51,21 +44,16 @@ namespace System.Compressing.ZLib
 		/// <exception cref="ZLibWarningException">the data is corrupt; BytesRead tells the bytes delivered</exception>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			int read = 0;
+			long start = _inflater.TotalOut;
 			try
 			{
-				int n;
-				while (read < count && (n = _deflate.Read(buffer, offset + read, Math.Min(count - read, Step))) > 0)
-				{
-					read += n;
-					_position += n;
-				}
+				return _inflate.Read(buffer, offset, count);
 			}
-			catch (Exception ex) when (ex is IOException || ex is InvalidDataException)
+			catch (Exception ex) when (ex is IOException || ex is SharpZipBaseException)
 			{
-				throw new ZLibWarningException(_position, ex) { BytesRead = read };
+				// a cut stream, corrupt data or a wrong Adler-32; the inflater counted the bytes it delivered
+				throw new ZLibWarningException(_inflater.TotalOut, ex) { BytesRead = _inflater.TotalOut - start };
 			}
-			return read;
 		}
 
 		/// <summary>
@@ -73,7 +61,7 @@ namespace System.Compressing.ZLib
 		/// </summary>
 		public override long Position
 		{
-			get { return _position; }
+			get { return _inflater.TotalOut; }
 			set { throw new NotSupportedException(); }
 		}
 
@@ -88,7 +76,7 @@ namespace System.Compressing.ZLib
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing) _deflate.Dispose();
+			if (disposing) _inflate.Dispose();
 			base.Dispose(disposing);
 		}
 	}
