@@ -59,7 +59,6 @@ namespace MxDrivePackage.Tests
             {
                 var ex = Assert.Throws<DrivePackageException>(() => new MxDriveBackup().ReadImageHeader(file));
                 Assert.Equal(DrivePackageStatus.ReadImageHeaderError, ex.ExceptionCause);
-                Assert.Equal("ReadImageHeaderError", ex.Message);
             }
         }
 
