@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 namespace ExtendedControls
@@ -30,15 +31,19 @@ namespace ExtendedControls
 
       InterpolationMode mode = g.InterpolationMode;
       g.InterpolationMode = InterpolationMode.NearestNeighbor;
-      for (int y = 0; y < 3; y++)
+      using (ImageAttributes attributes = new ImageAttributes())
       {
-        for (int x = 0; x < 3; x++)
+        attributes.SetWrapMode(WrapMode.TileFlipXY);
+        for (int y = 0; y < 3; y++)
         {
-          Rectangle src = Rectangle.FromLTRB(sx[x], sy[y], sx[x + 1], sy[y + 1]);
-          Rectangle dest = Rectangle.FromLTRB(dx[x], dy[y], dx[x + 1], dy[y + 1]);
-          if (src.Width > 0 && src.Height > 0 && dest.Width > 0 && dest.Height > 0)
+          for (int x = 0; x < 3; x++)
           {
-            g.DrawImage(image, dest, src, GraphicsUnit.Pixel);
+            Rectangle src = Rectangle.FromLTRB(sx[x], sy[y], sx[x + 1], sy[y + 1]);
+            Rectangle dest = Rectangle.FromLTRB(dx[x], dy[y], dx[x + 1], dy[y + 1]);
+            if (src.Width > 0 && src.Height > 0 && dest.Width > 0 && dest.Height > 0)
+            {
+              g.DrawImage(image, dest, src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, attributes);
+            }
           }
         }
       }

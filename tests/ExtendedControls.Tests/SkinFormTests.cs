@@ -132,5 +132,20 @@ namespace ExtendedControls.Tests
 			Assert.Equal(DialogResult.No, SkinMessageBox.Show(new Language(), "Text", "Caption", MessageBoxButtons.YesNoCancel, MessageBoxIcon.None, true, out remember));
 			Assert.False(remember);
 		}
+
+		[Fact]
+		public void TitleBarWiderThanItsPictureCarriesThePicturesMiddleToItsRightEnd()
+		{
+			using (SkinTitleBar bar = new SkinTitleBar())
+			using (Bitmap bitmap = new Bitmap(400, 22))
+			{
+				bar.Size = bitmap.Size;
+				bar.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+				// The picture is 99 pixels wide; its middle runs from 71 to 98.
+				Color middle = bitmap.GetPixel(80, 11);
+				Assert.NotEqual(bar.BackColor.ToArgb(), middle.ToArgb());
+				Assert.Equal(middle.ToArgb(), bitmap.GetPixel(390, 11).ToArgb());
+			}
+		}
 	}
 }
