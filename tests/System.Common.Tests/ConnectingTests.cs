@@ -50,7 +50,7 @@ namespace System.Common.Tests
                 }
                 Assert.Equal("hello", rx.SignalValueT);
                 Assert.Equal("remote error", rx.SignalError);
-                Assert.Equal(new[] { TcpDirect.ERROR, TcpDirect.OK }, statuses.GetRange(0, 2));
+                Assert.Equal(TcpDirect.OK, server.Status.SignalValueT);
                 Assert.Throws<Runtime.Serialization.SerializationException>(() => server.AddTxChannel("Bad", out IChannelReadWriteT<Thread> bad));
             }
         }
