@@ -98,11 +98,12 @@ namespace MxContentMenuManager.Tests
             throw new InvalidOperationException("no row " + extension);
         }
 
-        private void Click(string button)
+        private void Click(string button, bool pump = true)
         {
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Field<Button>(button), new object[] { EventArgs.Empty });
-            Pump();
+            if (pump)
+                Pump();
         }
 
         [Fact]
@@ -130,6 +131,16 @@ namespace MxContentMenuManager.Tests
             Click("_skinSmallButtonRemove");
             Assert.Null(Registry.ClassesRoot.OpenSubKey(@".abc\ShellNew"));
             Assert.Contains(".abc|application/x-abc|Nicht enthalten", Rows());
+        }
+
+        [Fact]
+        public void AClickWhileTheListIsFillingListsEachExtensionOnce()
+        {
+            Select(".abc");
+            // A double click: the second pass starts before the first has stepped through the keys.
+            Click("_skinSmallButtonAdd", false);
+            Click("_skinSmallButtonAdd");
+            Assert.Equal(new[] { ".abc|application/x-abc|Enthalten", ".txt|text/plain|Enthalten", ".xyz||Nicht enthalten" }, Rows());
         }
 
         [Fact]

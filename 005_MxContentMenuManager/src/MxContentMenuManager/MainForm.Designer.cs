@@ -53,7 +53,7 @@ namespace MxContentMenuManager
       this._layout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 200F));
       this._layout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
       this._layout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 100F));
-      this._layout.Controls.Add(this._skinSmallButtonAdd, 0, 3);
+      this._layout.Controls.Add(this._skinSmallButtonAdd, 1, 3);
       this._layout.Controls.Add(this._skinSmallButtonCancel, 3, 3);
       this._layout.Controls.Add(this._labelFirst, 0, 0);
       this._layout.Controls.Add(this._list, 0, 2);

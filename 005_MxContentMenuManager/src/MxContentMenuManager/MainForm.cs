@@ -35,6 +35,8 @@ namespace MxContentMenuManager
     
     private Dispatcher _dispatcher;
     private TreeModel _treeModel = new TreeModel();
+    // The fill pass that runs now; a new pass disposes it, so two passes never add rows together.
+    private Machine _fillMachine;
     
     #endregion
     
@@ -79,7 +81,7 @@ namespace MxContentMenuManager
       
       this._dispatcher = dispatcher;
       // Start getting and filling the list.
-      dispatcher.AddCyclic (new Machine(FillListTask(), MachineState.Waiting));
+      dispatcher.AddCyclic (this._fillMachine = new Machine(FillListTask(), MachineState.Waiting));
       
       // Automatic localization.
       Localizer.ApplyResources (this, typeof (MxLanguage.MxContentMenuManager));
@@ -278,7 +280,8 @@ namespace MxContentMenuManager
           registryKey.Flush ();
           
           // This queues a fresh fill pass so the column reflects the new state.
-          this._dispatcher.AddCyclic (new Machine(this.FillListTask ()));
+          this._fillMachine.Dispose ();
+          this._dispatcher.AddCyclic (this._fillMachine = new Machine(this.FillListTask ()));
         }
       }
     }
@@ -309,7 +312,8 @@ namespace MxContentMenuManager
           
           registryKey.Flush ();
           
-          this._dispatcher.AddCyclic (new Machine(this.FillListTask ()));
+          this._fillMachine.Dispose ();
+          this._dispatcher.AddCyclic (this._fillMachine = new Machine(this.FillListTask ()));
         }
       }
     }
