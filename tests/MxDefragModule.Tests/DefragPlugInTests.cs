@@ -146,5 +146,18 @@ namespace MxDefragModule.Tests
             // Dispose stops the engine's run (600 s) and joins the worker.
             Assert.True(Task.Run(() => ((IDisposable)plugIn).Dispose()).Wait(TimeSpan.FromSeconds(30)));
         }
+
+        [Fact]
+        public void DisposeEndsTheWorkerWhileASecondDefragWaitsForTheNextTest()
+        {
+            var plugIn = Attach();
+            var critical = plugIn.ExecuteTest().Single();
+            plugIn.ExecuteResolve(critical);
+            plugIn.ExecuteResolve(critical);
+            // The first engine run ends at once; the second defrag then waits for the test that
+            // reports the first ready.
+            Thread.Sleep(2000);
+            Assert.True(Task.Run(() => ((IDisposable)plugIn).Dispose()).Wait(TimeSpan.FromSeconds(30)));
+        }
     }
 }

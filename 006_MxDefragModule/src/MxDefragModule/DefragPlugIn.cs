@@ -112,7 +112,7 @@ namespace MxDefragModule
         private void CreateAnalyseAndDefragFunction(MxFragmentation instance, Dispatcher dispatcher)
         {
             // Allows one defrag at a time; it is set again only from _analyse, on the caller's
-            // thread, so a job blocked here can be released.
+            // thread, so a job blocked here can be released. Dispose (_exit) drops a waiting job.
             var canDefrag = new ManualResetEvent(true);
             var criticalSection = new Object();
             var defragInProgress = false;
@@ -123,7 +123,8 @@ namespace MxDefragModule
             {
                 dispatcher.Add(new Job(delegate
                 {
-                    canDefrag.WaitOne();
+                    if (WaitHandle.WaitAny(new WaitHandle[] { _exit, canDefrag }) == 0)
+                        return;
                     canDefrag.Reset();
                     lock (criticalSection)
                     {
@@ -200,6 +201,7 @@ namespace MxDefragModule
                         sync.Set();
                     }));
                     sync.WaitOne();
+                    sync.Close();
                 }
                 return RetVal;
             });
