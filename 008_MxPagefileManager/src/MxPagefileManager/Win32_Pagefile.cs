@@ -117,9 +117,8 @@ namespace MxPagefileManager
 
         public static void DeleteEntryForDrive(PagefileInfo entry)
         {
-            ManagementObjectSearcher mos = new ManagementObjectSearcher(_wmiGetInstancesQuery);
-            ManagementObjectCollection moc = mos.Get();
-            
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher(_wmiGetInstancesQuery))
+            using (ManagementObjectCollection moc = mos.Get())
             foreach (ManagementObject mo in moc)
             {
                 // Matching is by prefix without regard to case, so "C:\" matches
@@ -137,10 +136,9 @@ namespace MxPagefileManager
         /// </summary>
         public static void SetAllDrivesToAutomaticPagefileSize()
         {
-            ManagementObjectSearcher mos = new ManagementObjectSearcher(_wmiGetInstancesQuery);
-            ManagementObjectCollection moc = mos.Get();
-            
             // Deleting every Win32_PageFileSetting entry leaves no per-drive settings behind.
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher(_wmiGetInstancesQuery))
+            using (ManagementObjectCollection moc = mos.Get())
             foreach (ManagementObject mo in moc)
                 mo.Delete();
         }
