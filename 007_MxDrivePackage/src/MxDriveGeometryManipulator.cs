@@ -163,7 +163,9 @@ namespace MxDrivePackage {
                 if(partitionTypeToCreate == PedPartitionType.Logical)
                     partitionStart += 2;
 
-                if(partitionSize > diskAreaToUse.PartitionLength) partitionSize = diskAreaToUse.PartitionLength;
+                // The size is clamped to the part of the area from the (possibly shifted) start on.
+                long areaLeft = diskAreaToUse.StartingOffset + diskAreaToUse.PartitionLength - partitionStart * diskAreaToUse.BytesPerSector;
+                if(partitionSize > areaLeft) partitionSize = areaLeft;
 
                 // The end is the partition's last sector, computed from the byte size. For example,
                 // 1 MiB at 512 bytes per sector starting at 63 gives an end of 63 + 2048 - 1 = 2110.

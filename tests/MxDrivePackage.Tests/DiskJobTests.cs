@@ -172,6 +172,28 @@ namespace MxDrivePackage.Tests
         }
 
         [Fact]
+        public void CreateNewVolumeFillsAnUninitializedDiskFromSector63WithAnNtfsPartition()
+        {
+            using (var disk = new LoopDisk(16 << 20))
+            {
+                using (var device = new FileStream(disk.Device, FileMode.Open, FileAccess.Write))
+                    device.Write(new byte[512], 0, 512);
+                var hdd = List(disk);
+                Assert.Equal(PartitionType.DiskUninitialized, hdd.Partitions[0].PartitionType);
+                using (var manipulator = new MxDriveGeometryManipulator(hdd))
+                {
+                    manipulator.CreateNewVolume(hdd.Partitions[0], FileSystemType.NTFS);
+                    manipulator.Commit();
+                }
+
+                var created = Part(List(disk), 1);
+                Assert.Equal(new object[] { 63L * 512, (16L << 20) - 63 * 512, FileSystemType.NTFS },
+                    new object[] { created.StartingOffset, created.PartitionLength, created.FileSystem });
+                Assert.Equal("NTFS    ", System.Text.Encoding.ASCII.GetString(disk.Read(created.StartingOffset + 3, 8)));
+            }
+        }
+
+        [Fact]
         public void CreateNewVolumeOfASizeMakesABootablePartition()
         {
             using (var disk = new LoopDisk(32 << 20, P1))
