@@ -190,8 +190,8 @@ namespace MxDrivePackage {
                 NativeLinuxPedGeometry x2Geometry = newnew.PartitionGeometry;
                 // If libparted placed the partition shorter than requested, it is deleted and
                 // recreated from the same start with the shortfall added on top. For example, a
-                // request of 1000 sectors that comes back as 990 is retried with an end value of
-                // 1010. The retry is added with an exact constraint on its own geometry.
+                // request of 1000 sectors that comes back as 990 is retried with 1010 sectors from
+                // the same start. The retry is added with an exact constraint on its own geometry.
                 if(x2Geometry.Length < pedPartition.PartitionGeometry.Length) {
                     // create new ptrPedPartition and remove old partition
 
@@ -199,7 +199,7 @@ namespace MxDrivePackage {
                     IntPtr newPtrPedPartition = LinuxFunctions.ped_partition_new(_nativeDisk,
                                                                 partitionTypeToCreate,
                       fileSystemType, partitionStart,
-                    (pedPartition.PartitionGeometry.Length + (pedPartition.PartitionGeometry.Length - newnew.PartitionGeometry.Length))
+                    partitionStart + (pedPartition.PartitionGeometry.Length + (pedPartition.PartitionGeometry.Length - newnew.PartitionGeometry.Length)) - 1
                       );
                     if(newPtrPedPartition == IntPtr.Zero) throw new Exception("could not create partition");  // ptr_ped_partition
 
@@ -211,11 +211,12 @@ namespace MxDrivePackage {
 
                     if(0 == LinuxFunctions.ped_disk_add_partition(_nativeDisk, newPtrPedPartition, nativeConstraint))
                         throw new DrivePackageException(DrivePackageStatus.VolumeWriteError); // ped_disk_add_partition
+                    ptrPedPartition = newPtrPedPartition;
                 }
 
                 if(bootable) {
-                    // The boot flag is set on the first partition object even when the retry
-                    // created a replacement partition.
+                    // The boot flag is set on the partition that was added last, the replacement
+                    // when the retry created one.
                     if(LinuxFunctions.ped_partition_is_flag_available(ptrPedPartition, PedPartitionFlag.BOOT) == 0) throw new Exception(); // ped_partition_is_flag_available
                     if(LinuxFunctions.ped_partition_set_flag(ptrPedPartition, PedPartitionFlag.BOOT, 1) == 0) throw new Exception(); // ped_partition_set_flag
                 }
