@@ -21,7 +21,7 @@ namespace Skinning
         /// The call below passes the hit-test code as the third argument and 0 as the fourth.
         /// </summary>
         [DllImport("user32.dll")]
-        private static extern int SendMessage(IntPtr hWnd, uint Msg, long lParam, long wParam);
+        private static extern int SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
         /// <summary>
         /// Releasing capture lets the system take over the drag once WM_NCLBUTTONDOWN is sent.
         /// </summary>
@@ -364,7 +364,7 @@ namespace Skinning
                             form.Resize += h;
                             // The hit-test code tells the system which edge or corner to drag, or
                             // to move the whole window for HTCAPTION.
-                            SendMessage(form.Handle, WM_NCLBUTTONDOWN, (int)ht, 0);                                                              
+                            SendMessage(form.Handle, WM_NCLBUTTONDOWN, (IntPtr)(int)ht, IntPtr.Zero);                                                              
                             form.Resize -= h;
                             form.Move -= h;
                         }
