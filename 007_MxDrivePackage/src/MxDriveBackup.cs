@@ -306,6 +306,7 @@ namespace MxDrivePackage
         {
             var currentImage = filename;
             bool LastSector = false;
+            List<Exception> errors = new List<Exception>();
             while (!LastSector)
             {
                 //check resources
@@ -354,7 +355,6 @@ namespace MxDrivePackage
 
                         long totalread = 0;
                         int bytesread = 0;
-                        List<Exception> errors = new List<Exception>();
 
                         //read data
                         do
@@ -378,8 +378,8 @@ namespace MxDrivePackage
                         //check what to do next
                         if (!Fat.IsClusterFree(header.ClustersInVolumeBitmap - 1))
                         {
-                            // Errors are raised only for the final part. Errors from earlier parts
-                            // are dropped when the next loop pass builds a new list.
+                            // Errors are raised after the final part, with those of the earlier
+                            // parts.
                             if (errors != null && errors.Count > 0)
                                 throw new DrivePackageException(DrivePackageStatus.ImageDataError, new ExceptionList(errors));
                             LastSector = true;

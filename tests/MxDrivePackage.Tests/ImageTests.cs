@@ -79,11 +79,8 @@ namespace MxDrivePackage.Tests
             Assert.InRange(progress, 0, 100);
         }
 
-        [Fact]
-        public void TestImageExtractionReportsDamagedData()
+        private static void Damage(string file, long start)
         {
-            var file = Path.Combine(_folder, "damaged.img");
-            long start = TestImage.Write(file, Bitmap);
             using (var stream = new FileStream(file, FileMode.Open))
             {
                 // the first deflate block gets the invalid block type 3
@@ -92,8 +89,23 @@ namespace MxDrivePackage.Tests
                 stream.Position = start + 2;
                 stream.WriteByte((byte)(first | 0x06));
             }
+        }
+
+        [Fact]
+        public void TestImageExtractionReportsDamagedData()
+        {
+            var file = Path.Combine(_folder, "damaged.img");
+            Damage(file, TestImage.Write(file, Bitmap));
 
             var ex = Assert.Throws<DrivePackageException>(() => new MxDriveBackup().TestImageExtraction(file, null, null));
+            Assert.Equal(DrivePackageStatus.ImageDataError, ex.ExceptionCause);
+
+            // a damaged first part is reported after the sound last one
+            var first = Path.Combine(_folder, "part1.img");
+            Damage(first, TestImage.Write(first, new byte[] { 0x27, 0x06 }));
+            var second = Path.Combine(_folder, "part2.img");
+            TestImage.Write(second, Bitmap);
+            ex = Assert.Throws<DrivePackageException>(() => new MxDriveBackup().TestImageExtraction(first, () => second, null));
             Assert.Equal(DrivePackageStatus.ImageDataError, ex.ExceptionCause);
         }
 
