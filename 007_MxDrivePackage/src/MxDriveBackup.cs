@@ -655,6 +655,7 @@ namespace MxDrivePackage
                     // exception is always caught.
                     if (intPtrpartition == IntPtr.Zero)
                         LinuxFunctions.ped_exception_catch();
+                    LinuxFunctions.ped_disk_destroy(intPtrdisk);
                 }
                 HDDs.Add(hdd);
             }
@@ -936,6 +937,7 @@ namespace MxDrivePackage
                                         IntPtr mem = Marshal.AllocHGlobal(MemSize);
                                         if (NtStatus.IsSuccess(WindowsFunctions.NtDeviceIoControlFile(hFile, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, out status, (uint)NativeIos.FileIoControlCode.DiskGetDriveGeometry, IntPtr.Zero, 0, mem, MemSize)))
                                             disk.internalDiskGeometry = StructCustomMarshaler<NativeWindowsDiskGeometry>.FromNativePtr(mem);
+                                        Marshal.FreeHGlobal(mem);
                                     }
                                     // Links with no clusters (zero size or an unreadable file
                                     // system) are not listed.

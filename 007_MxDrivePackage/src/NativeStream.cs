@@ -131,7 +131,10 @@ namespace MxDrivePackage
                         streamBadException = ex;
                         length = (int) ex.BytesRead;
                     }
-                    Thread.CurrentThread.Priority = ThreadPriority.Normal;
+                    finally
+                    {
+                        Thread.CurrentThread.Priority = ThreadPriority.Normal;
+                    }
                     externalBuffer = Marshal.AllocHGlobal(length);
                     Marshal.Copy(bytes, 0, externalBuffer, length);
 
@@ -186,7 +189,10 @@ namespace MxDrivePackage
                     {
                         throw;
                     }
-                    Thread.CurrentThread.Priority = ThreadPriority.Normal;
+                    finally
+                    {
+                        Thread.CurrentThread.Priority = ThreadPriority.Normal;
+                    }
                     externalBuffer = bytes;
 
                     _actCluster += gapOfOccupiedClusters;
