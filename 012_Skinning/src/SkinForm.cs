@@ -467,10 +467,8 @@ namespace Skinning {
                         
                         _layout.SuspendLayout();
                         _layout.RowStyles[4].Height = 0;
-                        _layout.RowStyles[2].Height = 0;
                         _layout.RowStyles[1].Height = 0;
                         _layout.RowStyles[0].Height = 0;
-                        _layout.ColumnStyles[2].Width = 0;
                         _layout.ColumnStyles[0].Width = 0;
                         _layout.ResumeLayout();
                         _isSizeable = false;

@@ -81,6 +81,19 @@ namespace Skinning.Tests
         }
 
         [Fact]
+        public void SubWindowKeepsTheBodyAndTheRightAndBottomEdges()
+        {
+            using (Form client = new Form { ClientSize = new Size(200, 100) })
+            using (SkinForm frame = SkinForm.ApplySkin(client))
+            {
+                frame.IsSubWindow = true;
+                frame.Show();
+                Application.DoEvents();
+                Assert.Equal(new Size(frame.ClientSize.Width - 3, frame.ClientSize.Height - 3), client.Size);
+            }
+        }
+
+        [Fact]
         public void LightsShowTheCountWhenRed()
         {
             using (SkinLights lights = new SkinLights { Level = SkinLights.Levels.Red, Count = 8 })
