@@ -187,27 +187,32 @@ namespace ExtendedControls
 			                          		Text = clientForm.Text;
 			                          		_title.Text = clientForm.Text;
 			                          	};
+			// Hiding the client hides the frame.
 			clientForm.VisibleChanged += (e, g) =>
 			                             	{
-			                             		if (!Visible && !clientForm.Visible)
+			                             		if (Visible && !clientForm.Visible)
 			                             		{
-			                             			Visible = true;
+			                             			Visible = false;
 			                             		}
 			                             	};
 			// Mono raises no VisibleChanged for a client shown inside the hidden frame, only the
-			// body's Layout for "Visible".
+			// body's Layout for "Visible". The frame is shown to read whether the client is shown,
+			// without showing the client meanwhile, so a client hidden there keeps the frame hidden.
+			var readingClient = false;
 			_body.Layout += (e, g) =>
 			                {
 			                	if (g.AffectedProperty == "Visible" && !Visible && !IsDisposed && !Disposing)
 			                	{
+			                		readingClient = true;
 			                		Visible = true;
+			                		readingClient = false;
 			                		Visible = clientForm.Visible;
 			                	}
 			                };
 			// Showing the frame also shows a hidden client.
 			VisibleChanged += (e, g) =>
 			                  	{
-			                  		if (Visible && !clientForm.Visible)
+			                  		if (Visible && !clientForm.Visible && !readingClient)
 			                  		{
 			                  			clientForm.Visible = true;
 			                  		}

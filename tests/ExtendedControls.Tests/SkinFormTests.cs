@@ -114,6 +114,25 @@ namespace ExtendedControls.Tests
 		}
 
 		[Fact]
+		public void HidingTheFormHidesTheFrameAndAHiddenFrameStaysHidden()
+		{
+			Form client = new Form();
+			using (SkinForm frame = SkinForm.ApplySkin(client))
+			{
+				client.Show();
+				Assert.True(frame.Visible);
+				client.Hide();
+				Assert.False(frame.Visible);
+
+				client.Show();
+				frame.Hide();
+				client.Hide();
+				Assert.False(frame.Visible);
+				Assert.False(client.Visible);
+			}
+		}
+
+		[Fact]
 		public void MessageBoxReturnsTheResultOfThePressedButton()
 		{
 			WhenShown(() => Button(Application.OpenForms.OfType<SkinMessageBox>().Single(), "no").PerformClick());
