@@ -220,8 +220,8 @@ namespace ExtendedControls
 			#endregion
 			#region hook for skincomboboxes docking in the titlebar
 			// Title-bar combo boxes are moved out of the client and docked right, beside the
-			// caption buttons.
-			foreach (Control cnt in clientForm.Controls)
+			// caption buttons. The loop runs over a copy, as each move takes a box out of the client.
+			foreach (Control cnt in new System.Collections.ArrayList(clientForm.Controls))
 			{
 				var cb = cnt as SkinComboBox;
 				if (cb != null && cb.DockInTitleBar)

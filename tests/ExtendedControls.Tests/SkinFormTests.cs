@@ -133,6 +133,24 @@ namespace ExtendedControls.Tests
 		}
 
 		[Fact]
+		public void ComboBoxesMarkedForTheTitleBarAllLeaveTheForm()
+		{
+			Form client = new Form();
+			SkinComboBox first = new SkinComboBox(), second = new SkinComboBox();
+			// The mark has no setter; the field stands for it.
+			System.Reflection.FieldInfo mark = typeof(SkinComboBox).GetField("_dockInTitleBar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			mark.SetValue(first, true);
+			mark.SetValue(second, true);
+			client.Controls.Add(first);
+			client.Controls.Add(second);
+			using (SkinForm frame = SkinForm.ApplySkin(client))
+			{
+				Assert.IsType<SkinTitleBar>(first.Parent);
+				Assert.IsType<SkinTitleBar>(second.Parent);
+			}
+		}
+
+		[Fact]
 		public void MessageBoxReturnsTheResultOfThePressedButton()
 		{
 			WhenShown(() => Button(Application.OpenForms.OfType<SkinMessageBox>().Single(), "no").PerformClick());
