@@ -87,6 +87,23 @@ namespace ExtendedControls.Tests
 		}
 
 		[Fact]
+		public void BatchRemovalReportsEachIndexWithItsNode()
+		{
+			TreeModel model = new TreeModel();
+			TestNode a = new TestNode("a"), b = new TestNode("b"), c = new TestNode("c");
+			model.Nodes.Add(a);
+			model.Nodes.Add(b);
+			model.Nodes.Add(c);
+			TreeModelEventArgs removed = null;
+			model.NodesRemoved += (sender, e) => removed = e;
+
+			model.Nodes.RemoveItems(new[] { 2, 0 });
+			Assert.Equal(new[] { 0, 2 }, removed.Indices);
+			Assert.Equal(new object[] { a, c }, removed.Children);
+			Assert.Equal(new[] { b }, model.Nodes);
+		}
+
+		[Fact]
 		public void ClickSelectsTheRowAndRaisesSelectionChanged()
 		{
 			TreeModel model = new TreeModel();

@@ -37,7 +37,6 @@ namespace ExtendedControls.Tree
 				foreach (int index in indices)
 				{
 					l1.Add(index);
-					l2.Add(this.Items[index]);
 				}
 
 				// Removing from the highest index down keeps the lower indices pointing at the
@@ -45,10 +44,14 @@ namespace ExtendedControls.Tree
 				l1.Sort();
 				l1.Reverse();
 
+				// Each removed item goes to the front, so the items end in ascending index order.
 				foreach (int index in l1)
+				{
+					l2.Insert(0, this.Items[index]);
 					this.RemoveItem(index, false, true);
+				}
 
-				// Sorted back to ascending order for the model notification.
+				// Sorted back to ascending order for the model notification, as the items are.
 				l1.Sort();
 				TreeModel model = _owner.FindModel();
 				if (model!=null)
@@ -69,6 +72,10 @@ namespace ExtendedControls.Tree
 
 				foreach (KeyValuePair<int, Node> val in nodes)
 				{
+					// A node that already belongs to this owner is not inserted, so the model does
+					// not hear of it.
+					if (val.Value != null && val.Value.Parent == _owner)
+						continue;
 					l1.Add((int)val.Key);
 					l2.Add(val.Value);
 					this.InsertItem((int)val.Key, (Node)val.Value, false);
