@@ -40,6 +40,7 @@ namespace ExtendedControls
     private Font _belrinorFont;
     private Font _alternateFont;
     private PrivateFontCollection _pfc;
+    private System.Runtime.InteropServices.GCHandle _fontData;
     #endregion
 
     static SkinImage()
@@ -65,6 +66,7 @@ namespace ExtendedControls
       {
         _pfc.Dispose();
         _pfc = null;
+        _fontData.Free();
       }
     }
 
@@ -77,7 +79,7 @@ namespace ExtendedControls
     private SkinImage()
     {
       // load font
-      System.Runtime.InteropServices.GCHandle fontData =
+      _fontData =
           System.Runtime.InteropServices.GCHandle.Alloc(Resources.BelrinorCorpid_Regular,
           System.Runtime.InteropServices.GCHandleType.Pinned);
 
@@ -88,10 +90,9 @@ namespace ExtendedControls
 
       // The font bytes are pinned so the garbage collector cannot move the array while its raw
       // address is handed to AddMemoryFont; the length is in bytes.
-      _pfc.AddMemoryFont(fontData.AddrOfPinnedObject(), Resources.BelrinorCorpid_Regular.Length);
-      // The handle is released right after the call, so the bytes are pinned only for the
-      // AddMemoryFont call.
-      fontData.Free();
+      _pfc.AddMemoryFont(_fontData.AddrOfPinnedObject(), Resources.BelrinorCorpid_Regular.Length);
+      // The collection reads the bytes as long as its fonts are in use, so they stay pinned until
+      // the finalizer has disposed of it.
 
       Font f = null;
 
