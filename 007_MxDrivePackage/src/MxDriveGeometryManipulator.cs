@@ -498,7 +498,7 @@ namespace MxDrivePackage {
                             long newSizer = newPartition._PartitionLength > 0 ? newPartition._PartitionLength : 0;
                             // _RewritePartition has to be set, or the drive ignores the changed
                             // entry when the layout is written.
-                            if(newSizer >= newSize) newPartition._PartitionLength = newSize;
+                            if(newSizer <= newSize) newPartition._PartitionLength = newSize;
                             newPartition._RewritePartition = true;
 
                             layoutRetrieved.Modify(layoutRetrieved.PartitionEntries.IndexOf(p), newPartition);
