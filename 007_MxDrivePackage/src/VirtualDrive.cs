@@ -78,6 +78,7 @@ namespace MxDrivePackage
             string mountPoint = curDriveLetter + ":\\";
             string DM2deviceName = @"\\.\" + curDriveLetter + ":";
             int curDriveLetterNumber = curDriveLetter - 'A';
+            bool linkDefined = false;
 
             try
             {
@@ -123,6 +124,7 @@ namespace MxDrivePackage
                     {
                         throw Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
                     }
+                    linkDefined = true;
 
                     //open the virtual device
                     device = WindowsFunctions.CreateFile(DM2deviceName, (NativeFileAccess.Read | NativeFileAccess.Write), NativeFileShareMode.FILE_SHARE_READ,
@@ -172,8 +174,8 @@ namespace MxDrivePackage
             }
             catch(Exception e)
             {
-                // remove the Dos link.
-                if(!WindowsFunctions.DefineDosDevice(0x00000002, mountPoint.Substring(0, 2), IntPtr.Zero))
+                // remove the Dos link, if this mount defined it.
+                if(linkDefined && !WindowsFunctions.DefineDosDevice(0x00000002, mountPoint.Substring(0, 2), IntPtr.Zero))
                 {
                     Exception drivePackageException = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
                     if (drivePackageException != null)
@@ -183,7 +185,7 @@ namespace MxDrivePackage
                 }
                 
                 // ask explorer to reload to remove the drive letter
-                WindowsFunctions.SHChangeNotify(NativeSHChangeNotifyEventIds.SHCNE_DRIVEREMOVED, NativeSHChangeNotifyFlags.SHCNF_PATH, mountPoint[0].ToString(), IntPtr.Zero);
+                WindowsFunctions.SHChangeNotify(NativeSHChangeNotifyEventIds.SHCNE_DRIVEREMOVED, NativeSHChangeNotifyFlags.SHCNF_PATH, mountPoint, IntPtr.Zero);
 
                 _disposed = true;
                 throw e;
@@ -266,7 +268,7 @@ namespace MxDrivePackage
             }
 
             //ask explorer to reload to remove the drive letter
-            WindowsFunctions.SHChangeNotify(NativeSHChangeNotifyEventIds.SHCNE_DRIVEREMOVED, NativeSHChangeNotifyFlags.SHCNF_PATH, mountPoint[0].ToString(), IntPtr.Zero);
+            WindowsFunctions.SHChangeNotify(NativeSHChangeNotifyEventIds.SHCNE_DRIVEREMOVED, NativeSHChangeNotifyFlags.SHCNF_PATH, mountPoint, IntPtr.Zero);
         }
         #endregion
 

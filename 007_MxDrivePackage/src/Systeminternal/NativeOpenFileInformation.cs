@@ -26,11 +26,11 @@ namespace MxDrivePackage.Systeminternal
         public NativeOpenFileInformation(String filename)
             : this()
         {
-            // Paths starting with a double backslash get the UNC prefix. Every other path gets
-            // only the plain native-namespace prefix.
+            // Paths starting with a double backslash get the UNC prefix in place of the first
+            // backslash. Every other path gets only the plain native-namespace prefix.
             if (filename.StartsWith(@"\\"))
             {
-                this.FileName = @"\??\UNC" + filename;
+                this.FileName = @"\??\UNC" + filename.Substring(1);
             }
             else
             {
