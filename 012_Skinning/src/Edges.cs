@@ -32,7 +32,7 @@ namespace Skinning
             if (radius <= 0)
                 return control.Region;
 
-            GraphicsPath region = new GraphicsPath();
+            using GraphicsPath region = new GraphicsPath();
 
             // Quarter arcs of a circle 2*radius wide, clockwise from the top left. CloseFigure
             // joins them with straight edges.

@@ -92,10 +92,7 @@ namespace Skinning
 
         protected override void OnMouseLeave(EventArgs eventargs)
         {
-            if (!Checked)
-            {
-                _state = State.Normal;
-            }
+            _state = State.Normal;
             this.Invalidate();
             base.OnMouseLeave(eventargs);
         }

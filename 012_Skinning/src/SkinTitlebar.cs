@@ -19,6 +19,10 @@ namespace Skinning
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+            {
+                base.Font.Dispose();
+            }
         }
 
         private void InitializeComponent()
@@ -143,6 +147,10 @@ namespace Skinning
             {
                 skinFieldName += "Brand";
                 base.ForeColor = System.Drawing.Color.FromArgb(60, 60, 60);
+            }
+            else
+            {
+                base.ForeColor = Color.WhiteSmoke;
             }
             ImageObject imageObj = SkinLoader.Instance.GetImageObject(skinFieldName);
             // Without a skin image nothing is painted.
