@@ -159,8 +159,18 @@ namespace MxDrivePackage
                 }
                 else
                 {
-                    // On Windows the volume is unlocked before the handle is closed.
-                    this.UnlockVolumeWindows();
+                    // On Windows the volume is unlocked before the handle is closed; the handle is
+                    // closed even when unlocking fails.
+                    try
+                    {
+                        this.UnlockVolumeWindows();
+                    }
+                    catch
+                    {
+                        SystemApiWrapper.WindowsFunctions.NtClose(_volumeHandle);
+                        this._volumeHandle = IntPtr.Zero;
+                        throw;
+                    }
 
 
                     if (this.CanWrite == true)
@@ -183,9 +193,8 @@ namespace MxDrivePackage
 
         public override bool CanRead
         {
-            // Only the exact read mask or the exact write mask counts as readable. A combined mask
-            // does not.
-            get { if (_desiredAccess == FileGenericRead || _desiredAccess == FileGenericWrite) return true; else return false; }
+            // Only the exact read mask counts as readable. A combined mask does not.
+            get { if (_desiredAccess == FileGenericRead) return true; else return false; }
         }
 
 
