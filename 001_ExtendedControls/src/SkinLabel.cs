@@ -65,7 +65,10 @@ namespace ExtendedControls
       InvokePaintBackground(this, e);
       // The whole client area is painted in the parent's BackColor, so a Parent must be set before
       // painting.
-      g.FillRectangle(new SolidBrush(Parent.BackColor), bounds);
+      using (SolidBrush brush = new SolidBrush(Parent.BackColor))
+      {
+        g.FillRectangle(brush, bounds);
+      }
 
       // draw text
       SkinDraw.DrawText(e.Graphics, Text, Font, bounds, Enabled ? ForeColor : Color.FromKnownColor(KnownColor.GrayText), f);
