@@ -85,5 +85,43 @@ namespace System.Common.Tests
                 Assert.Equal("later", rx.SignalValueT.Single());
             }
         }
+
+        [Fact]
+        public void TcpDeMuxRefusesATypeNoChannelTakesAndReceivesTheNextMessage()
+        {
+            var port = FreePort();
+            using (var server = new TcpDeMux(true, "127.0.0.1", port))
+            using (var client = new TcpDeMux(false, "127.0.0.1", port))
+            {
+                IChannelReadWriteT<Version> other;
+                IChannelReadWriteT<string> tx;
+                IChannelReadT<string> rx;
+                server.AddTxChannel("Other", out other);
+                server.AddTxChannel("Text", out tx);
+                client.AddRxChannel("Text", out rx);
+
+                var watch = Stopwatch.StartNew();
+                var sent = 0;
+                while (rx.SignalValueT != "hello" && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    server.Process();
+                    client.Process();
+                    if (sent == 0 && client.Status.SignalValueT == TcpDirect.OK && server.IsConnected)
+                    {
+                        other.SourceValueT = new Version(1, 2);
+                        sent = 1;
+                    }
+                    if (sent == 1 && client.Status.SignalValueT == TcpDirect.ERROR)
+                    {
+                        Assert.Contains("type not allowed: System.Version", client.Status.SignalError);
+                        tx.SourceValueT = "hello";
+                        sent = 2;
+                    }
+                    Thread.Sleep(10);
+                }
+                Assert.Equal(2, sent);
+                Assert.Equal("hello", rx.SignalValueT);
+            }
+        }
     }
 }

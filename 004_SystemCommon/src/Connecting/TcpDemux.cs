@@ -19,6 +19,7 @@ namespace System.Common.Connecting
         private readonly IChannelReadWriteT<byte> _heartbeatSend;
         private readonly IChannelReadT<byte> _heartbeatReceive;
         private readonly Stopwatch _heartbeatMeasure = new Stopwatch();
+        private readonly ChannelTypesBinder _binder = new ChannelTypesBinder();
 
         public TcpDeMux(Boolean server, String address, Int32 port)
         {
@@ -82,16 +83,17 @@ namespace System.Common.Connecting
             channel = channelSource;
             Add(name, channel);
             _rxChannels[name] = channelSource;
+            _binder.Allow(typeof(T));
             _rxChannelUpdaters[name] = new Job<ISignal>(signal =>
             {
                 if (signal == null) throw new ArgumentNullException("signal");
-                if (signal.Value is T)
+                if (signal.Value is T || signal.Value == null && default(T) == null)
                 {
                     channelSource.SourceT = new SignalT<T>((T)signal.Value, signal.Error);
                 }
                 else
                 {
-                    channelSource.SourceT = new SignalT<T>(default(T), string.Format("type not matched: {0} != {1}", signal.Value.GetType(), typeof(T)));
+                    channelSource.SourceT = new SignalT<T>(default(T), string.Format("type not matched: {0} != {1}", signal.Value != null ? signal.Value.GetType().ToString() : "null", typeof(T)));
                 }
             });
         }
@@ -134,7 +136,7 @@ namespace System.Common.Connecting
                     var memoryStream = new MemoryStream(receiveBuffer);
                     try
                     {
-                        var binaryFormatter = new BinaryFormatter();
+                        var binaryFormatter = new BinaryFormatter { Binder = _binder };
                         try
                         {
                             var channel = (binaryFormatter.Deserialize(memoryStream)) as String;
@@ -151,12 +153,22 @@ namespace System.Common.Connecting
                                 _statusChannel.SourceT = new SignalT<String>("Warning", String.Format("channel not matched: \"{0}\"", channel));
                             }
                         }
-                        catch (SerializationException)
+                        catch (SerializationException ex)
                         {
-                            //ignore exception for not enough data yet
+                            // not enough data yet, unless the parser stopped before its end: then the
+                            // data is malformed or of a type no channel takes, and is dropped
+                            if (memoryStream.Position < memoryStream.Length)
+                            {
+                                consumed = receiveBuffer.Length;
+                                _statusChannel.SourceT = new SignalT<String>("ERROR", ex.ToString());
+                            }
                         }
                         catch (Exception ex)
                         {
+                            if (consumed == 0 && memoryStream.Position < memoryStream.Length)
+                            {
+                                consumed = receiveBuffer.Length;
+                            }
                             if (_statusChannel.SignalValueT != "ERROR")
                             {
                                 _statusChannel.SourceT = new SignalT<String>("ERROR", ex.ToString());
@@ -179,6 +191,31 @@ namespace System.Common.Connecting
                         testFailed = false;
                     }
                 }
+            }
+        }
+
+        // Only the types of the receiving channels (with their type arguments and element types)
+        // are read from the peer; any other type is refused before it is created.
+        private sealed class ChannelTypesBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> _types = new HashSet<Type>();
+
+            public void Allow(Type type)
+            {
+                if (_types.Add(type))
+                {
+                    foreach (var argument in type.GetGenericArguments()) Allow(argument);
+                    if (type.HasElementType) Allow(type.GetElementType());
+                }
+            }
+
+            public override Type BindToType(String assemblyName, String typeName)
+            {
+                foreach (var type in _types)
+                {
+                    if (type.FullName == typeName) return type;
+                }
+                throw new SerializationException(String.Format("type not allowed: {0}", typeName));
             }
         }
     }
