@@ -90,6 +90,10 @@ namespace System.Common.Tests
             arrays.SourceValueT = new byte[] { 1, 2 };
             arrays.SourceValueT = new byte[] { 1, 3 };
             Assert.Equal(2, arrayChanges);
+
+            var lists = new ChannelReadWriteT<List<int>>();
+            lists.SourceError = "no list";   // a reference type without a value takes an error
+            Assert.Equal("no list", lists.SignalError);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace System.Common.Core
 				{
 					result = ((IComparable)ValueT).CompareTo(other.ValueT);
 				}
-				else if (this.ValueT.Equals(other.ValueT))
+				else if (Object.Equals(this.ValueT, other.ValueT))
 				{
 					result = 0;
 				}
