@@ -84,6 +84,12 @@ namespace System.Common.Tests
             Assert.True(Paths.IsSameExtension("txt", "x.TXT"));
             Assert.False(Paths.IsSameExtension("a.txt", "b.doc"));
             Assert.Throws<ArgumentException>(() => new Paths(""));
+
+            Assert.Equal("report.txt", new Paths("report.txt").FullFilename);
+            Assert.Equal("data" + s + "sub" + s + "x.txt", new Paths(@"data\sub\x.txt").FullFilename);
+            var absolute = new Paths("/srv/data/x.txt");
+            Assert.Equal(s.ToString(), absolute.Root);
+            Assert.Equal(s + "srv" + s + "data" + s + "x.txt", absolute.FullFilename);
         }
 
         [Fact]

@@ -203,8 +203,8 @@ namespace System.Common.Extensions
 			filenameWithoutExtension = string.Empty;
 			extension = string.Empty;
 
-			// get drive or directory root
-			int lastrootindex = 0;
+			// get drive or directory root; with none, the directory starts at index 0
+			int lastrootindex = -1;
 			// Drive letter form, e.g. "C:\a\b.txt" gives drive "C:\" and root index 2 at the
 			// separator.
 			if (path.Length > 1 && path[1] == ':')
@@ -216,7 +216,13 @@ namespace System.Common.Extensions
 			else
 			{
 				// The last matching root wins; lastrootindex points at the root's trailing
-				// separator.
+				// separator. An absolute path under no listed root, e.g. under "/", keeps its
+				// leading separator as its root.
+				if (path[0] == '/' || path[0] == '\\')
+				{
+					drive = Path.DirectorySeparatorChar.ToString();
+					lastrootindex = 0;
+				}
 				foreach (string root in Roots)
 				{
 					if (path.StartsWith(root))
@@ -240,27 +246,27 @@ namespace System.Common.Extensions
 					directory = GetPathInPlattformStyle(directory);
 					directory = VerifyTrailingDirectorySeparator(directory);
 				}
+			}
 
-				// get filename and extension
-				int lastfileextionseperatorindex = path.LastIndexOf('.', path.Length - 1, path.Length - lastdirseperatorindex);
-				if (lastfileextionseperatorindex >= 0)
+			// get filename and extension
+			int lastfileextionseperatorindex = path.LastIndexOf('.', path.Length - 1, path.Length - lastdirseperatorindex - 1);
+			if (lastfileextionseperatorindex >= 0)
+			{
+				// A name starting with a dot, like ".cfg", is kept whole as the file name with
+				// no extension.
+				if (lastfileextionseperatorindex != (lastdirseperatorindex + 1))
 				{
-					// A name starting with a dot, like ".cfg", is kept whole as the file name with
-					// no extension.
-					if (lastfileextionseperatorindex != (lastdirseperatorindex + 1))
-					{
-						filenameWithoutExtension = path.Substring(lastdirseperatorindex + 1, lastfileextionseperatorindex - lastdirseperatorindex - 1);
-						extension = path.Substring(lastfileextionseperatorindex);
-					}
-					else
-					{
-						filenameWithoutExtension = path.Substring(lastdirseperatorindex + 1);
-					}
+					filenameWithoutExtension = path.Substring(lastdirseperatorindex + 1, lastfileextionseperatorindex - lastdirseperatorindex - 1);
+					extension = path.Substring(lastfileextionseperatorindex);
 				}
 				else
 				{
 					filenameWithoutExtension = path.Substring(lastdirseperatorindex + 1);
 				}
+			}
+			else
+			{
+				filenameWithoutExtension = path.Substring(lastdirseperatorindex + 1);
 			}
 		}
 	}
