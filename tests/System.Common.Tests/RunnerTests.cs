@@ -1,10 +1,13 @@
 namespace System.Common.Tests
 {
+    using System.CodeDom.Compiler;
     using System.Common.Core;
     using System.Common.Logging;
     using System.Common.Running;
+    using System.Diagnostics;
     using System.IO;
     using System.Threading;
+    using Microsoft.CSharp;
     using Xunit;
 
     public class RunnerTests
@@ -39,6 +42,30 @@ namespace System.Common.Tests
             Assert.EndsWith("started.", lines[lines.Length - 1]);
             Assert.EndsWith("finished.", lines[0]);
             Directory.Delete(Path.GetDirectoryName(log), true);
+        }
+
+        [Fact]
+        public void RunnerLogsAnUnhandledExceptionBeforeTheProcessEnds()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(typeof(Runner).Assembly.Location, Path.Combine(dir, "System.Common.dll"));
+            var exe = Path.Combine(dir, "failing.exe");
+            var result = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters(new[] { typeof(Runner).Assembly.Location }, exe) { GenerateExecutable = true },
+                "class R : System.Common.Running.Runner {\n" +
+                "  R(string log) : base(log) { }\n" +
+                "  protected override void RunUI(System.Common.Core.Job action) { action(); }\n" +
+                "  protected override void ProcessMessageLoop() {\n" +
+                "    new System.Threading.Thread(() => { throw new System.InvalidOperationException(\"thread failed\"); }).Start();\n" +
+                "    System.Threading.Thread.Sleep(-1); }\n" +
+                "  static void Main(string[] args) { new R(args[0]).Run(); } }\n");
+            Assert.False(result.Errors.HasErrors);
+            var log = Path.Combine(dir, "failing.log");
+            using (var process = Process.Start(new ProcessStartInfo("mono", exe + " " + log) { UseShellExecute = false, RedirectStandardError = true }))
+                Assert.True(process.WaitForExit(20000));
+            Assert.Contains("thread failed", File.ReadAllText(log));
+            Directory.Delete(dir, true);
         }
 
         [Fact]

@@ -81,6 +81,7 @@ namespace System.Common.Running
                 try
                 {
                     Logger.WriteLineDirect(e.ExceptionObject as Exception);
+                    Logger.Flush(); // the process may end right after this handler
                 }
                 catch (Exception ex)
                 {
