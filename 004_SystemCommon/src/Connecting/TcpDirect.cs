@@ -93,6 +93,10 @@ namespace System.Common.Connecting
 			}
 			catch (Exception exception)
 			{
+				if (_listen != null)
+				{
+					_listen.Close();
+				}
 				throw new Exception("initialization error", exception);
 			}
 		}

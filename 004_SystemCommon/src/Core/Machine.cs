@@ -33,7 +33,11 @@ namespace System.Common.Core
         public void Dispose()
         {
             if (_enumerator != null)
+            {
+                if (_enumerator is IDisposable)
+                    ((IDisposable)_enumerator).Dispose();
                 _enumerator = null;
+            }
 
             if (_task != null)
             {

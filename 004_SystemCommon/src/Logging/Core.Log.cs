@@ -28,7 +28,7 @@ namespace System.Common.Logging
             if (string.IsNullOrEmpty(filename))
                 throw new ArgumentNullException("filename");
 
-            if (!Directory.Exists(Path.GetDirectoryName(filename)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filename)) && !Directory.Exists(Path.GetDirectoryName(filename)))
                 Directory.CreateDirectory(Path.GetDirectoryName(filename));
 
             // Zero or negative sizes keep the default cap.
@@ -104,10 +104,10 @@ namespace System.Common.Logging
                 {
                     // When the file plus the new text would exceed the cap, the file is first cut
                     // to leave room, so older entries at the end are dropped. If the new text
-                    // alone is longer than the cap, SetLength gets a negative value and throws,
-                    // and the catch below loses the drained entries.
+                    // alone is longer than the cap, the file is emptied and the new text written
+                    // whole.
                     if (stream.Length + all.Length > _maxLogFileSize)
-                        stream.SetLength(_maxLogFileSize - all.Length);
+                        stream.SetLength(Math.Max(0, _maxLogFileSize - all.Length));
 
                     stream.Seek(0, SeekOrigin.Begin);
                     var reader = new StreamReader(stream);

@@ -14,14 +14,7 @@ namespace System.Common.Scripting
 
             methodInvoke = null;
 
-            var content = String.Empty;
-            try
-            {
-                content = File.ReadAllText(filename);
-            }
-            catch
-            {
-            }
+            var content = File.ReadAllText(filename);
             if (!String.IsNullOrEmpty(content))
             {
                 var option = new CompilerParameters();
@@ -37,6 +30,7 @@ namespace System.Common.Scripting
 
                 var provider = new CSharpCodeProvider();
                 var result = provider.CompileAssemblyFromSource(option, content);
+                provider.Dispose();
                 if (result.Errors.HasErrors)
                 {
                     var errorMessage = String.Empty;
